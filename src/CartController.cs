@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Advertisements;
 using UnityEngine.UI;
+using mellania;
 
 /// <summary>
 /// Drives the free-coin screen: shows the coin balance on three labels and turns each earning
@@ -28,9 +29,22 @@ public class CartController : MonoBehaviour
 	private static bool firstLoaded=false;
 	void Start ()
 	{
+		CartHandler.cart = DataUtil.LoadCartFromPlayerPref (CartHandler.KEY_CART);
 		PelneVia.pelneVia.VideoAds.CoinText = coinNumbers;
+		Vungle.onAdStartedEvent += adStarted;
+		Vungle.onAdViewedEvent += videoViewed;
+		Vungle.onAdFinishedEvent += adFinished;
+		Vungle.onCachedAdAvailableEvent += onCachedAdAvailable;
 		SetcoinNumber ();
 		SetEnableButton ();
+	}
+
+	void OnDestroy ()
+	{
+		Vungle.onAdStartedEvent -= adStarted;
+		Vungle.onAdViewedEvent -= videoViewed;
+		Vungle.onAdFinishedEvent -= adFinished;
+		Vungle.onCachedAdAvailableEvent -= onCachedAdAvailable;
 	}
 
 	public IEnumerator HandleSetEnableButton ()
@@ -40,12 +54,12 @@ public class CartController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The argument is ignored; the balance shown always comes from FreeCoinHandler.cart.coin, so
+	/// The argument is ignored; the balance shown always comes from CartHandler.cart.coin, so
 	/// callers passing a count change nothing here.
 	/// </summary>
 	private void SetcoinNumber (int coins=0)
 	{
-		coins = FreeCoinHandler.cart.coin;
+		coins = CartHandler.cart.coin;
 		coinNumbers [0].text = coins.ToString ();
 		coinNumbers [1].text = coins.ToString ();
 		coinNumbers [2].text = coins.ToString ();
@@ -172,8 +186,9 @@ public class CartController : MonoBehaviour
 	/// </summary>
 	public void AddCoin (int coin)
 	{
-		int preCoin = PlayerPrefs.GetInt ("coin", 0);
-		PlayerPrefs.SetInt ("coin", preCoin + coin);
+		int preCoin = CartHandler.cart.coin;
+		CartHandler.cart.coin = preCoin + coin;
+		DataUtil.SaveCartToPlayerPref (CartHandler.KEY_CART, CartHandler.cart);
 
 		SetcoinNumber (preCoin);
 		StopCoroutine ("IEIncCoins");
@@ -182,9 +197,10 @@ public class CartController : MonoBehaviour
 
 	public void MinusCoin (int coin)
 	{
-		int preCoin = PlayerPrefs.GetInt ("coin", 0);
+		int preCoin = CartHandler.cart.coin;
 		preCoin -= coin;
-		PlayerPrefs.SetInt ("coin", preCoin);
+		CartHandler.cart.coin = preCoin;
+		DataUtil.SaveCartToPlayerPref (CartHandler.KEY_CART, CartHandler.cart);
 		SetcoinNumber (preCoin);
 	}
 

@@ -44,6 +44,9 @@ public class CartHandler : MonoBehaviour {
 	/// Start this instance.
 	/// </summary>
 	void Start () {
+		LoadDataFromPlayerPref();
+		textObjectShopBtn = Common.GetChildGameObjectByName (shopBtn, nameOfTextObject);
+		coinTxt = textObjectShopBtn.GetComponent<Text> ();
 		UpdateItemInCart();
 	}
 	#endregion
@@ -117,6 +120,10 @@ public class CartHandler : MonoBehaviour {
 
 		if (cookieTxt != null) {
 			cookieTxt.text = cart.cookie.ToString ();
+		}
+
+		if (coinTxt != null) {
+			coinTxt.text = cart.coin.ToString ();
 		}
 		// Saving is skipped only when called with saveData false during the instruction.
 		if (!ComboController.instructing || saveData) {

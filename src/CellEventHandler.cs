@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using mellania;
+using models = mellania.models;
 
 public class CellEventHandler : MonoBehaviour {
 

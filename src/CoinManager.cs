@@ -15,7 +15,7 @@ public class CoinManager : MonoBehaviour
 
 	public static CoinManager action;
 
-	public static string KEY_RATE;
+	public static string KEY_RATE = "KEY_RATE";
 
 	public const string GETFREECOIN_CATELORY = "get-free-coin-event";
 

@@ -77,6 +77,7 @@ public class ComboController : MonoBehaviour {
 		// them cleared.
 		instructing = false;
 		usingCombo = false;
+		InitInstruction();
 		StartCoroutine(InstructListener());
 	}
 	

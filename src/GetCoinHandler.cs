@@ -32,7 +32,7 @@ public class GetCoinHandler : MonoBehaviour, IPurchaseListener {
 		} 
 	}
 	
-	private void PurchaseItem(string id){
+	public void PurchaseItem(string id){
 		Unibiller.initiatePurchase(id, string.Empty);
 	}
 

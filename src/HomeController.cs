@@ -39,6 +39,7 @@ public class HomeController : MonoBehaviour {
 			StartCoroutine(HandleSetEnableButton());
 		}
 
+		LoadAudioSetting();
 		MusicController.music.PlayOnHome();
 		btnFacebookLogin.SetActive(!SocialController.IsAuntificated); 
 		btnFacebookLogout.SetActive(SocialController.IsAuntificated);

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using ionix.utils;
 
 public class InstallAppController : MonoBehaviour {
 

@@ -1,0 +1,4 @@
+// Action mode plays as challenge.
+public class ActionHandler : ChallengeHandler
+{
+}

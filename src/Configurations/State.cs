@@ -1,0 +1,3 @@
+namespace Configurations {
+	public enum State { }
+}

@@ -1,0 +1,28 @@
+using UnityEngine;
+
+namespace ObraNor {
+	public class InviteHandler : MonoBehaviour {
+		public static InviteHandler instance;
+		public string message = "Come and play with me!";
+
+		void Awake () {
+			instance = this;
+		}
+
+		public void StartInviting () {
+			if (SPFacebook.instance.IsLoggedIn) {
+				SPFacebook.instance.AppRequest (message);
+			} else {
+				SPFacebook.instance.OnAuthCompleteAction += OnAuth;
+				SPFacebook.instance.Login (SocialController.FACEBOOK_LOGIN_PERMISSON);
+			}
+		}
+
+		private void OnAuth (FBResult result) {
+			SPFacebook.instance.OnAuthCompleteAction -= OnAuth;
+			if (SPFacebook.instance.IsLoggedIn) {
+				SPFacebook.instance.AppRequest (message);
+			}
+		}
+	}
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace mellania.models
+{
+	[Serializable]
+	public class GameState
+	{
+	}
+}

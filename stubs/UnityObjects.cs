@@ -1,0 +1,309 @@
+// Stand-in for the Unity engine: objects, game objects, components, transforms, behaviours, coroutines.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Object
+	{
+		string nm;
+		internal bool dead;
+		public virtual string name { get { return nm; } set { nm = value; } }
+		public static bool operator ==(Object a, Object b)
+		{
+			bool an = (object)a == null || a.dead, bn = (object)b == null || b.dead;
+			return an || bn ? an && bn : ReferenceEquals(a, b);
+		}
+		public static bool operator !=(Object a, Object b) { return !(a == b); }
+		public override bool Equals(object o) { return o == null ? dead : ReferenceEquals(this, o); }
+		public override int GetHashCode() { return base.GetHashCode(); }
+		public override string ToString() { return name + " (" + GetType().Name + ")"; }
+		public static Object Instantiate(Object original) { return Engine.Clone(original, null); }
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Engine.Clone(original, position, rotation); }
+		public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Clone(original, null); }
+		public static void Destroy(Object obj, float t = 0) { if ((object)obj != null) Engine.destroys.Add(new KeyValuePair<Object, double>(obj, Time.t + t)); }
+		public static void DontDestroyOnLoad(Object obj)
+		{
+			GameObject g = obj as GameObject ?? (obj as Component)?.gameObject;
+			if ((object)g != null) g.transform.root.gameObject.keep = true;
+		}
+	}
+
+	public class GameObject : Object
+	{
+		internal List<Component> comps = new List<Component>();
+		internal bool keep, self = true;
+		public string tag = "Untagged";
+		public GameObject(string name = "New Game Object") : this(name, true) { }
+		internal GameObject(string name, bool withTransform)
+		{
+			this.name = name;
+			Engine.objects.Add(this);
+			if (withTransform) AddComponent<Transform>();
+		}
+		public GameObject gameObject { get { return this; } }
+		public Transform transform { get { return (Transform)comps[0]; } }
+		public Renderer renderer { get { return GetComponent<Renderer>(); } }
+		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
+		public bool activeSelf { get { return self; } }
+		public bool activeInHierarchy { get { return self && !dead && ((object)transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
+		public void SetActive(bool value)
+		{
+			if (self == value) return;
+			bool was = activeInHierarchy;
+			self = value;
+			Engine.Changed(this, was);
+		}
+		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
+		public Component AddComponent(Type t)
+		{
+			Component c = (Component)Activator.CreateInstance(t, true);
+			c.go = this;
+			if (c is Transform && comps.Count > 0) {
+				Transform old = transform;
+				((Transform)c).Take(old);
+				old.dead = true;
+				comps[0] = c;
+				return c;
+			}
+			comps.Add(c);
+			if (c is MonoBehaviour && activeInHierarchy) Engine.Enable((MonoBehaviour)c);
+			return c;
+		}
+		public T GetComponent<T>() { foreach (Component c in comps) if (c is T) return (T)(object)c; return default(T); }
+		public Component GetComponent(Type t) { foreach (Component c in comps) if (t.IsInstanceOfType(c)) return c; return null; }
+		public T[] GetComponents<T>() { List<T> l = new List<T>(); foreach (Component c in comps) if (c is T) l.Add((T)(object)c); return l.ToArray(); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+		{
+			List<T> l = new List<T>();
+			Collect(l, includeInactive);
+			return l.ToArray();
+		}
+		void Collect<T>(List<T> l, bool all)
+		{
+			if (!all && !activeInHierarchy) return;
+			foreach (Component c in comps) if (c is T) l.Add((T)(object)c);
+			foreach (Transform t in transform.kids) t.gameObject.Collect(l, all);
+		}
+		public T GetComponentInChildren<T>() { T[] a = GetComponentsInChildren<T>(); return a.Length > 0 ? a[0] : default(T); }
+		public static GameObject Find(string name)
+		{
+			foreach (GameObject g in Engine.objects) if (g.name == name && g.activeInHierarchy) return g;
+			return null;
+		}
+		public void SendMessageUpwards(string method, object arg = null)
+		{
+			bool got = false;
+			for (Transform t = transform; (object)t != null; t = t.parent) {
+				if (!t.gameObject.activeInHierarchy) continue;
+				foreach (Component c in t.gameObject.comps.ToArray())
+					if (c is MonoBehaviour && Engine.Call((MonoBehaviour)c, method, arg, true)) got = true;
+			}
+			if (!got) Debug.LogError("SendMessage " + method + " has no receiver!");
+		}
+	}
+
+	public class Component : Object
+	{
+		internal GameObject go;
+		public GameObject gameObject { get { return go; } }
+		public Transform transform { get { return go.transform; } }
+		public override string name { get { return go.name; } set { go.name = value; } }
+		public string tag { get { return go.tag; } set { go.tag = value; } }
+		public Renderer renderer { get { return go.renderer; } }
+		public ParticleSystem particleSystem { get { return go.particleSystem; } }
+		public T GetComponent<T>() { return go.GetComponent<T>(); }
+		public Component GetComponent(Type t) { return go.GetComponent(t); }
+		public T[] GetComponents<T>() { return go.GetComponents<T>(); }
+		public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return go.GetComponentsInChildren<T>(includeInactive); }
+		public void SendMessageUpwards(string method, object arg = null) { go.SendMessageUpwards(method, arg); }
+	}
+
+	public class Transform : Component, IEnumerable
+	{
+		internal Transform up;
+		internal List<Transform> kids = new List<Transform>();
+		public Vector3 localPosition;
+		public Vector3 localScale = Vector3.one;
+		public Vector3 localEulerAngles;
+		internal void Take(Transform o)
+		{
+			up = o.up; kids = o.kids; localPosition = o.localPosition; localScale = o.localScale; localEulerAngles = o.localEulerAngles;
+			if ((object)up != null) up.kids[up.kids.IndexOf(o)] = this;
+			foreach (Transform k in kids) k.up = this;
+		}
+		public Transform parent { get { return up; } set { SetParent(value); } }
+		public Transform root { get { return (object)up == null ? this : up.root; } }
+		public Vector3 position
+		{
+			get { return (object)up == null ? localPosition : up.position + localPosition; }
+			set { localPosition = (object)up == null ? value : value - up.position; }
+		}
+		public Vector3 eulerAngles
+		{
+			get { return (object)up == null ? localEulerAngles : up.eulerAngles + localEulerAngles; }
+			set { localEulerAngles = (object)up == null ? value : value - up.eulerAngles; }
+		}
+		public Quaternion rotation
+		{
+			get { Vector3 e = eulerAngles; return Quaternion.Euler(e.x, e.y, e.z); }
+			set { eulerAngles = value.eulerAngles; }
+		}
+		public void Rotate(float x, float y, float z) { localEulerAngles.z = Mathf.Repeat(localEulerAngles.z + z, 360); }
+		public void SetParent(Transform p, bool worldPositionStays = true)
+		{
+			bool was = gameObject.activeInHierarchy;
+			Vector3 pos = position, e = eulerAngles;
+			if ((object)up != null) up.kids.Remove(this);
+			up = p;
+			if ((object)p != null) p.kids.Add(this);
+			if (worldPositionStays) { position = pos; eulerAngles = e; }
+			Engine.Changed(gameObject, was);
+		}
+		public int childCount { get { return kids.Count; } }
+		public Transform GetChild(int i) { return kids[i]; }
+		public Transform Find(string path)
+		{
+			Transform t = this;
+			foreach (string n in path.Split('/')) {
+				t = t.kids.Find(k => k.name == n);
+				if ((object)t == null) return null;
+			}
+			return t;
+		}
+		public IEnumerator GetEnumerator() { return kids.ToArray().GetEnumerator(); }
+	}
+
+	public class RectTransform : Transform
+	{
+		public Vector2 anchoredPosition
+		{
+			get { return localPosition; }
+			set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
+		}
+	}
+
+	public class Behaviour : Component
+	{
+		bool en = true;
+		public bool enabled
+		{
+			get { return en; }
+			set
+			{
+				if (en == value) return;
+				en = value;
+				MonoBehaviour b = this as MonoBehaviour;
+				if ((object)b != null && b.awoken && go.activeInHierarchy && !Engine.building) {
+					if (value) Engine.Enable(b);
+					else Engine.Call(b, "OnDisable");
+				}
+			}
+		}
+	}
+
+	public class YieldInstruction { }
+
+	public class WaitForSeconds : YieldInstruction
+	{
+		internal float s;
+		public WaitForSeconds(float seconds) { s = seconds; }
+	}
+
+	public sealed class Coroutine : YieldInstruction
+	{
+		internal IEnumerator it;
+		internal MonoBehaviour owner;
+		internal bool done;
+		internal int frame;
+		internal double until;
+		internal Coroutine wait;
+		internal WWW www;
+	}
+
+	public class MonoBehaviour : Behaviour
+	{
+		internal bool awoken, started;
+		internal List<Coroutine> cos = new List<Coroutine>();
+		public Coroutine StartCoroutine(IEnumerator routine)
+		{
+			if (!go.activeInHierarchy || dead) {
+				Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+				return null;
+			}
+			Coroutine c = new Coroutine { it = routine, owner = this };
+			cos.Add(c);
+			Engine.cos.Add(c);
+			Engine.Step(c);
+			return c;
+		}
+		public void StopCoroutine(string methodName)
+		{
+			foreach (Coroutine c in cos.ToArray())
+				if (c.it.GetType().Name.StartsWith("<" + methodName + ">")) Stop(c);
+		}
+		public void StopCoroutine(Coroutine c) { if (c != null) Stop(c); }
+		public void StopAllCoroutines() { foreach (Coroutine c in cos.ToArray()) Stop(c); }
+		void Stop(Coroutine c) { c.done = true; cos.Remove(c); }
+	}
+
+	public class Renderer : Component
+	{
+		public bool enabled = true;
+		public int sortingOrder;
+	}
+
+	public class SpriteRenderer : Renderer
+	{
+		public Sprite sprite;
+		public Color color = Color.white;
+	}
+
+	public class MeshRenderer : Renderer { }
+
+	public class ParticleSystem : Component { }
+
+	public class Animator : Behaviour
+	{
+		Dictionary<string, bool> bools = new Dictionary<string, bool>();
+		public void SetBool(string name, bool value) { bools[name] = value; }
+		public bool GetBool(string name) { bool v; return bools.TryGetValue(name, out v) && v; }
+	}
+
+	public class Collider2D : Behaviour { }
+
+	public class BoxCollider2D : Collider2D
+	{
+		public Vector2 size = new Vector2(1, 1);
+	}
+
+	public class Camera : Behaviour
+	{
+		public static Camera main { get; } = new Camera();
+		public Vector3 ScreenToWorldPoint(Vector3 p) { return p; }
+	}
+
+	public class AudioClip : Object
+	{
+		public AudioClip(string name = "clip") { this.name = name; }
+	}
+
+	public class AudioSource : Behaviour
+	{
+		public AudioClip clip;
+		public bool mute, loop;
+		public float volume = 1;
+		public bool isPlaying { get; private set; }
+		public void Play() { isPlaying = Record(clip); }
+		public void Stop() { isPlaying = false; }
+		public void PlayOneShot(AudioClip clip, float volumeScale = 1) { Record(clip); }
+		bool Record(AudioClip c)
+		{
+			if (mute || (object)c == null || !enabled || !gameObject.activeInHierarchy) return false;
+			Engine.Sounds.Add(c.name);
+			return true;
+		}
+	}
+}
