@@ -216,6 +216,7 @@ public static class Host
 		else if (type == Cookie.cookie) t = "*";
 		else if (type == Cookie.chocolate) t = "c";
 		else if (type == Cookie.chocolatex2) t = "C";
+		else if (t == "Untagged" && k.GetSelected()) t = ".";
 		return t + (cell == mellania.models.Cell.plate ? "p" : cell == mellania.models.Cell.platex2 ? "P" : "");
 	}
 }

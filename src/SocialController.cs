@@ -29,6 +29,7 @@ public class SocialController {
 	
 	public void LogoutFB () {
 		SA_Singleton<SPFacebook>.instance.Logout ();
+		IsAuntificated = false;
 	}
 	
 	public void PostFB () {
@@ -54,6 +55,7 @@ public class SocialController {
 	}
 	
 	private void OnFBPostComplete (FBResult result) {
+		SA_Singleton<SPFacebook>.instance.OnPostingCompleteAction -= OnFBPostComplete;
 		// The share is counted only when there is no error and the response text is non-empty.
 		if (result.Error == null && !String.IsNullOrEmpty (result.Text)) {
 			VGLib.vgLib.SendEvent("Share Facebook OK", "Social", "Share");
@@ -93,6 +95,7 @@ public class SocialController {
 	}	
 	
 	private void OnAuthThenPost (FBResult result) {		
+		SA_Singleton<SPFacebook>.instance.OnAuthCompleteAction -= OnAuthThenPost;
 		if (SA_Singleton<SPFacebook>.instance.IsLoggedIn) {
 			IsAuntificated = true;
 			PostFB ();

@@ -13,8 +13,8 @@ namespace ObraNor {
 			if (SPFacebook.instance.IsLoggedIn) {
 				SPFacebook.instance.AppRequest (message);
 			} else {
-				SPFacebook.instance.OnAuthCompleteAction += OnAuth;
-				SPFacebook.instance.Login (SocialController.FACEBOOK_LOGIN_PERMISSON);
+				// Through the shared controller, so the home screen sees the session.
+				SocialController.instance.LoginFB (OnAuth);
 			}
 		}
 
