@@ -7,6 +7,7 @@ using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
 using mellania.models;
+using mellania;
 
 public static class Host
 {
@@ -188,15 +189,15 @@ public static class Host
 			Say("level " + InitGamePlay.currentLevel + " mode " + InitGamePlay.GAME_MODE + "  play=" + GamePlayController.isPlay + " win=" + GamePlayController.isWin + " fail=" + GamePlayController.isFail);
 			StringBuilder s = new StringBuilder("    ");
 			for (int c = 0; c < Level.col; c++)
-				s.Append(c.ToString().PadRight(4));
+				s.Append(c.ToString().PadRight(5));
 			Say(s.ToString().TrimEnd());
 			for (int r = 0; r < Level.row; r++) {
 				s = new StringBuilder(r.ToString().PadRight(4));
 				for (int c = 0; c < Level.col; c++)
-					s.Append(Token(r, c).PadRight(4));
+					s.Append(Token(r, c).PadRight(5));
 				Say(s.ToString().TrimEnd());
 			}
-			Say("(1-6 colour, b boom, h/v thunder, M magic, * star, c/C lock, p/P plate, # vacancy, . empty)");
+			Say("(1-6 colour, b boom, h/v thunder, M magic, * star, c/C lock, p/P plate, then t clock, $ coin, @ animal; # vacancy, . empty)");
 		}
 		Say("sounds: " + string.Join(" ", Engine.Sounds));
 		Engine.Sounds.Clear();
@@ -217,6 +218,10 @@ public static class Host
 		else if (type == Cookie.chocolate) t = "c";
 		else if (type == Cookie.chocolatex2) t = "C";
 		else if (t == "Untagged" && k.GetSelected()) t = ".";
-		return t + (cell == mellania.models.Cell.plate ? "p" : cell == mellania.models.Cell.platex2 ? "P" : "");
+		InitGamePlay g = InitGamePlay.initGamePlay;
+		GameObject o = k == null ? null : k.GetGameObject();
+		string deco = Common.GetChildGameObjectByName(o, g.clockName) != null ? "t" : Common.GetChildGameObjectByName(o, g.coinName) != null ? "$"
+			: Common.GetChildGameObjectByName(o, g.animalName) != null ? "@" : "";
+		return t + (cell == mellania.models.Cell.plate ? "p" : cell == mellania.models.Cell.platex2 ? "P" : "") + deco;
 	}
 }

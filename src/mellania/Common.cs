@@ -9,36 +9,32 @@ namespace mellania
 		// Moves obj to a world position over duration seconds; ends early when the object is gone.
 		public static IEnumerator MoveObject(GameObject obj, Vector3 target, float duration, float epsilon)
 		{
-			if (obj == null)
-				yield break;
-			Vector3 start = obj.transform.position;
-			float t = 0;
-			while (obj != null) {
-				t += Time.deltaTime;
-				float k = duration > 0 ? Mathf.Clamp01(t / duration) : 1;
-				obj.transform.position = Vector3.Lerp(start, target, k);
-				if (k >= 1 || Vector3.Distance(obj.transform.position, target) < epsilon) {
-					obj.transform.position = target;
-					yield break;
-				}
-				yield return null;
-			}
+			return Move(obj, target, duration, epsilon, false);
 		}
 
 		public static IEnumerator MoveLocalObject(GameObject obj, Vector3 target, float duration, float epsilon)
 		{
+			return Move(obj, target, duration, epsilon, true);
+		}
+
+		static IEnumerator Move(GameObject obj, Vector3 target, float duration, float epsilon, bool local)
+		{
 			if (obj == null)
 				yield break;
-			Vector3 start = obj.transform.localPosition;
+			Vector3 start = local ? obj.transform.localPosition : obj.transform.position;
 			float t = 0;
 			while (obj != null) {
 				t += Time.deltaTime;
 				float k = duration > 0 ? Mathf.Clamp01(t / duration) : 1;
-				obj.transform.localPosition = Vector3.Lerp(start, target, k);
-				if (k >= 1 || Vector3.Distance(obj.transform.localPosition, target) < epsilon) {
-					obj.transform.localPosition = target;
+				Vector3 p = Vector3.Lerp(start, target, k);
+				if (k >= 1 || Vector3.Distance(p, target) < epsilon)
+					p = target;
+				if (local)
+					obj.transform.localPosition = p;
+				else
+					obj.transform.position = p;
+				if (p == target)
 					yield break;
-				}
 				yield return null;
 			}
 		}
