@@ -98,6 +98,7 @@ static class GamePlayScene
 		topbar.topbarBgSources = new Sprite[] {new Sprite("arcadeTopbar"), new Sprite("puzzleTopbar")};
 		ScoreProgressController progress = Kit.Add<ScoreProgressController>("scoreProgress", topbar.gameObject);
 		progress.progress = progress.gameObject.AddComponent<Image>();
+		progress.progress.fillAmount = 0;
 
 		ArcadeHandler arcade = Mode<ArcadeHandler>("arcadeMode");
 		GameObject a = arcade.gameObject;
