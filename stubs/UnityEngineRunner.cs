@@ -125,7 +125,6 @@ namespace UnityEngine
 			if (holder == null) {
 				holder = new GameObject("Prefabs");
 				holder.self = false;
-				holder.keep = true;
 			}
 			go.transform.SetParent(holder.transform, false);
 			return go;
