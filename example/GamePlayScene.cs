@@ -177,9 +177,9 @@ static class GamePlayScene
 		combo.nameOfThunder = "combo_cookieman";
 		combo.eatHandler = eat;
 		combo.cartHandler = cart;
-		combo.spiderBooster = Booster("spider", 1, cart, out cart.spiderTxt);
-		combo.popcornBooster = Booster("popcorn", 3.5f, cart, out cart.popcornTxt);
-		combo.cookieManBooster = Booster("cookieman", 6, cart, out cart.cookieTxt);
+		combo.spiderBooster = Booster("spider", 1, out cart.spiderTxt);
+		combo.popcornBooster = Booster("popcorn", 3.5f, out cart.popcornTxt);
+		combo.cookieManBooster = Booster("cookieman", 6, out cart.cookieTxt);
 		combo.xrayObject = Animated(Kit.Sprite("xray", board));
 		combo.xrayObject.renderer.enabled = false;
 		combo.hammerFallObject = Animated(Kit.Obj("hammerFall", board));
@@ -226,7 +226,7 @@ static class GamePlayScene
 		return clock;
 	}
 
-	static GameObject Booster(string kind, float x, CartHandler cart, out Text count)
+	static GameObject Booster(string kind, float x, out Text count)
 	{
 		GameObject slot = Kit.Obj(kind + "Slot", null, x, -2);
 		GameObject b = Animated(Kit.Sprite("combo_" + kind, slot));

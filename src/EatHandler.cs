@@ -14,7 +14,6 @@ public class EatHandler : MonoBehaviour
 	public ChallengeHandler challengeHandler;
 	public ActionHandler actionHandler;
 	public int scoreEachItem = 10;
-	private float epsilon = 0.01f;
 
 	// Eats the piece at [r, c] of the wrap matrix and returns the matrix.
 	public Cookie[,] EatItem(Cookie[,] items, int r, int c)
@@ -99,7 +98,7 @@ public class EatHandler : MonoBehaviour
 
 	IEnumerator Explode(GameObject obj)
 	{
-		yield return StartCoroutine(Common.ScaleLocalObject(obj, Vector3.zero, ItemEventHandler.explodeItemDuration, epsilon));
+		yield return StartCoroutine(Common.ScaleLocalObject(obj, Vector3.zero, ItemEventHandler.explodeItemDuration, ItemEventHandler.epsilon));
 		InitGamePlay.initGamePlay.AddToPool(obj);
 	}
 
@@ -110,8 +109,7 @@ public class EatHandler : MonoBehaviour
 		for (float t = 0; t < 3 && Pending(); t += 0.1f)
 			yield return new WaitForSeconds(0.1f);
 		for (int n = 0; n < 30; n++) {
-			while (ItemEventHandler.filling || ItemEventHandler.swapQueue > 0
-				|| ItemEventHandler.fillItemMatrix != ItemEventHandler.FILL_IEM_MATRIX_COMPLETE)
+			while (ItemEventHandler.Busy())
 				yield return new WaitForSeconds(0.1f);
 			bool found = false;
 			Cookie[,] w = ItemHandler.CloneToWrapMatrix(ItemEventHandler.itemMatrix);

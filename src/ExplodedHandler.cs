@@ -11,7 +11,6 @@ public class ExplodedHandler : MonoBehaviour
 	public GameObject[] thunderPrefabs;
 	public Vector3 bigThunderScale = new Vector3(3, 3, 1);
 	private Vector3 magicScale = new Vector3(1.3f, 1.3f, 1);
-	private float epsilon = 0.01f;
 
 	public IEnumerator ExplodedMagic(Cookie item, float t, bool hide)
 	{
@@ -19,7 +18,7 @@ public class ExplodedHandler : MonoBehaviour
 		if (obj == null)
 			yield break;
 		StartCoroutine(Effect(magicExplodePrefab, item.GetLocalPostion(), InitGamePlay.iVector, t));
-		yield return StartCoroutine(Common.ScaleLocalObject(obj, magicScale, t, epsilon));
+		yield return StartCoroutine(Common.ScaleLocalObject(obj, magicScale, t, ItemEventHandler.epsilon));
 		if (hide && obj != null)
 			obj.renderer.enabled = false;
 	}

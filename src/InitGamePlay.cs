@@ -60,8 +60,6 @@ public class InitGamePlay : MonoBehaviour
 		initGamePlay = this;
 		levelConf = Level.Load(currentLevel);
 		GAME_MODE = levelConf.mode;
-		row = Level.row;
-		col = Level.col;
 		GamePlayController.isPlay = false;
 	}
 
@@ -113,9 +111,9 @@ public class InitGamePlay : MonoBehaviour
 				else
 					cellMatrix[r, c] = new Cell(CreateCell((r * (col + 1) + c + 1) % 2, pos), Cell.normal);
 				if (code.Contains("cc"))
-					items[r, c] = CreateLock(Cookie.chocolatex2, 1, pos);
+					items[r, c] = new Cookie(CloneItem(chocolatePrefabs[1], pos), Cookie.chocolatex2);
 				else if (code.Contains("c"))
-					items[r, c] = CreateLock(Cookie.chocolate, CHOCOLATE_INDEX, pos);
+					items[r, c] = new Cookie(CloneItem(chocolatePrefabs[CHOCOLATE_INDEX], pos), Cookie.chocolate);
 			}
 		}
 		CellEventHandler.cellMatrix = cellMatrix;
@@ -127,7 +125,7 @@ public class InitGamePlay : MonoBehaviour
 						colour = Random.Range(0, itemPrefabs.Length);
 					} while ((c >= 2 && SameTag(items[r, c - 1], colour) && SameTag(items[r, c - 2], colour))
 						|| (r >= 2 && SameTag(items[r - 1, c], colour) && SameTag(items[r - 2, c], colour)));
-					items[r, c] = CreateItem(colour, ItemHandler.LocalPosition(r, c), true);
+					items[r, c] = CreateItem(colour, ItemHandler.LocalPosition(r, c));
 				}
 		ItemEventHandler.itemMatrix = items;
 		if (ItemHandler.FindMove(items) == null)
@@ -139,32 +137,21 @@ public class InitGamePlay : MonoBehaviour
 		return item.GetGameObjectTagName() == itemPrefabs[colour].tag;
 	}
 
-	Cookie CreateLock(string type, int index, Vector3 pos)
-	{
-		Cookie item = new Cookie(CloneItem(chocolatePrefabs[index], pos), type);
-		item.SetLocalPostion(pos);
-		return item;
-	}
-
 	// A new plain piece of the colour (random when below 0), maybe carrying a decoration.
-	public Cookie CreateItem(int colour, Vector3 pos, bool decorate)
+	public Cookie CreateItem(int colour, Vector3 pos)
 	{
 		if (colour < 0)
 			colour = Random.Range(0, itemPrefabs.Length);
 		GameObject obj = CloneItem(itemPrefabs[colour], pos);
-		if (decorate) {
-			bool timed = !GAME_MODE.Equals(PUZZLE);
-			bool animals = GAME_MODE.Equals(CHALLENGE) || GAME_MODE.Equals(ACTION);
-			if (timed && clockPrefab != null && Random.value < clockChance)
-				Decorate(obj, clockPrefab, clockName);
-			else if (coinPrefab != null && Random.value < coinChance)
-				Decorate(obj, coinPrefab, coinName);
-			else if (animals && animalPrefab != null && Random.value < animalChance)
-				Decorate(obj, animalPrefab, animalName);
-		}
-		Cookie item = new Cookie(obj, Cookie.normal);
-		item.SetLocalPostion(pos);
-		return item;
+		bool timed = !GAME_MODE.Equals(PUZZLE);
+		bool animals = GAME_MODE.Equals(CHALLENGE) || GAME_MODE.Equals(ACTION);
+		if (timed && clockPrefab != null && Random.value < clockChance)
+			Decorate(obj, clockPrefab, clockName);
+		else if (coinPrefab != null && Random.value < coinChance)
+			Decorate(obj, coinPrefab, coinName);
+		else if (animals && animalPrefab != null && Random.value < animalChance)
+			Decorate(obj, animalPrefab, animalName);
+		return new Cookie(obj, Cookie.normal);
 	}
 
 	void Decorate(GameObject obj, GameObject prefab, string name)

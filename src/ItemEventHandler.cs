@@ -32,6 +32,7 @@ public class ItemEventHandler : MonoBehaviour
 	private int pressRow = -1;
 	private int pressCol = -1;
 	private int waves;
+	// The puzzle's end (no moves, or targets met) goes to CheckMoves once, even if play is given back before isWin is set.
 	private bool puzzleEnded;
 
 	class Group
@@ -45,6 +46,12 @@ public class ItemEventHandler : MonoBehaviour
 	public static void SetFillItemMatrix(int val)
 	{
 		fillItemMatrix = val;
+	}
+
+	// A swap or a fill is running or due.
+	public static bool Busy()
+	{
+		return filling || swapQueue > 0 || fillItemMatrix != FILL_IEM_MATRIX_COMPLETE;
 	}
 
 	void Awake()
@@ -64,8 +71,8 @@ public class ItemEventHandler : MonoBehaviour
 			StartCoroutine(Fill());
 			return;
 		}
-		if (!GamePlayController.isPlay || filling || reseting || fireMagic || swapQueue > 0 || ComboController.usingCombo
-			|| fillItemMatrix != FILL_IEM_MATRIX_COMPLETE) {
+		// (reseting is only set during a fill, fireMagic during a swap.)
+		if (!GamePlayController.isPlay || Busy() || ComboController.usingCombo) {
 			pressRow = -1;
 			return;
 		}
@@ -132,14 +139,18 @@ public class ItemEventHandler : MonoBehaviour
 
 	IEnumerator SwapMove(int r1, int c1, int r2, int c2)
 	{
-		Cookie a = itemMatrix[r1, c1], b = itemMatrix[r2, c2];
-		Vector3 pa = a.GetLocalPostion(), pb = b.GetLocalPostion();
-		a.SetLocalPostion(pb);
-		b.SetLocalPostion(pa);
-		itemMatrix[r1, c1] = b;
-		itemMatrix[r2, c2] = a;
-		StartCoroutine(Common.MoveLocalObject(a.GetGameObject(), pb, swapTime, epsilon));
-		yield return StartCoroutine(Common.MoveLocalObject(b.GetGameObject(), pa, swapTime, epsilon));
+		Cookie b = itemMatrix[r2, c2];
+		Place(itemMatrix[r1, c1], r2, c2, swapTime);
+		yield return Place(b, r1, c1, swapTime);
+	}
+
+	// Puts the item at [r, c] and slides its object there.
+	Coroutine Place(Cookie item, int r, int c, float duration)
+	{
+		Vector3 pos = ItemHandler.LocalPosition(r, c);
+		item.SetLocalPostion(pos);
+		itemMatrix[r, c] = item;
+		return StartCoroutine(Common.MoveLocalObject(item.GetGameObject(), pos, duration, epsilon));
 	}
 
 	IEnumerator SpecialSwap(int r1, int c1, int r2, int c2)
@@ -206,7 +217,8 @@ public class ItemEventHandler : MonoBehaviour
 		itemMatrix = ItemHandler.RestoreWrapToOrginalMatrix(w);
 	}
 
-	// Lines of 3 or more; 4 leaves a thunder, an L/T a boom, 5 a magic, at the swapped cell when it is in the line.
+	// Lines of 3 or more, joined where they touch; 5 in a line leaves a magic, an L/T a boom (where its lines cross), 4 a thunder;
+	// a magic or thunder goes to the swapped cell when it is in the group, else to one of its cells.
 	List<Group> FindGroups(int r1, int c1, int r2, int c2)
 	{
 		int row = InitGamePlay.row, col = InitGamePlay.col;
@@ -280,10 +292,7 @@ public class ItemEventHandler : MonoBehaviour
 		int colour = int.Parse(tag) - 1;
 		GameObject prefab = kind == Cookie.magic ? g.magicPrefab : kind == Cookie.boom ? g.boomPrefabs[colour]
 			: kind == Cookie.h_thunder ? g.h_thunderPrefabs[colour] : g.v_thunderPrefabs[colour];
-		Vector3 pos = ItemHandler.LocalPosition(r, c);
-		Cookie item = new Cookie(g.CloneItem(prefab, pos), kind);
-		item.SetLocalPostion(pos);
-		return item;
+		return new Cookie(g.CloneItem(prefab, ItemHandler.LocalPosition(r, c)), kind);
 	}
 
 	IEnumerator Fill()
@@ -360,7 +369,7 @@ public class ItemEventHandler : MonoBehaviour
 						moved = true;
 						continue;
 					}
-					if (itemMatrix[up, c].GetGameObject() == null || !hasZiczac || r == 0)
+					if (itemMatrix[up, c].GetGameObject() == null || !hasZiczac)
 						continue;
 					for (int d = -1; d <= 1; d += 2) {
 						int cc = c + d;
@@ -379,26 +388,21 @@ public class ItemEventHandler : MonoBehaviour
 
 	void Move(int r1, int c1, int r2, int c2)
 	{
-		Cookie item = itemMatrix[r1, c1];
-		Vector3 pos = ItemHandler.LocalPosition(r2, c2);
-		item.SetLocalPostion(pos);
-		itemMatrix[r2, c2] = item;
+		Place(itemMatrix[r1, c1], r2, c2, fallDuration);
 		itemMatrix[r1, c1] = ItemHandler.Empty(r1, c1);
-		StartCoroutine(Common.MoveLocalObject(item.GetGameObject(), pos, fallDuration, epsilon));
 	}
 
+	// A new piece (or the arcade star cookie) drops into [r, c] from one cell above.
 	void Spawn(int r, int c)
 	{
 		InitGamePlay g = InitGamePlay.initGamePlay;
-		Vector3 pos = ItemHandler.LocalPosition(r, c), from = pos + new Vector3(0, 1, 0);
+		Vector3 from = ItemHandler.LocalPosition(r - 1, c);
 		Cookie item;
 		if (InitGamePlay.GAME_MODE.Equals(InitGamePlay.ARCADE) && arcadeHandler.CheckToCreateMellaNia())
 			item = new Cookie(g.CloneItem(g.cookiePrefab, from), Cookie.cookie);
 		else
-			item = g.CreateItem(-1, from, true);
-		item.SetLocalPostion(pos);
-		itemMatrix[r, c] = item;
-		StartCoroutine(Common.MoveLocalObject(item.GetGameObject(), pos, fallDuration, epsilon));
+			item = g.CreateItem(-1, from);
+		Place(item, r, c, fallDuration);
 	}
 
 	// Shuffles the plain pieces until a move exists and no line does.

@@ -7,7 +7,7 @@ using mellania.models;
 public static class ItemHandler
 {
 	// Padding of the wrap matrix on each side.
-	public const int pad = 2;
+	const int pad = 2;
 
 	public static Vector3 LocalPosition(int r, int c)
 	{
@@ -85,18 +85,7 @@ public static class ItemHandler
 
 	public static IEnumerator ScaleItemByTime(Cookie item, Vector3 scale, float t, float epsilon)
 	{
-		GameObject obj = item.GetGameObject();
-		if (obj == null)
-			yield break;
-		Vector3 start = obj.transform.localScale;
-		float time = 0;
-		while (obj != null && time < t) {
-			time += Time.deltaTime;
-			obj.transform.localScale = Vector3.Lerp(start, scale, Mathf.Clamp01(time / t));
-			yield return null;
-		}
-		if (obj != null)
-			obj.transform.localScale = scale;
+		return Common.ScaleLocalObject(item.GetGameObject(), scale, t, epsilon);
 	}
 
 	// Length of the same-colour line through (r, c) along (dr, dc), both ways.

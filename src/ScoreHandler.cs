@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Collections;
 using mellania.models;
 
 public class ScoreHandler : MonoBehaviour

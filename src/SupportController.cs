@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using mellania;
-using mellania.models;
 
 public class SupportController : MonoBehaviour
 {
@@ -21,8 +19,7 @@ public class SupportController : MonoBehaviour
 
 	void Update()
 	{
-		if (!GamePlayController.isPlay || ItemEventHandler.itemMatrix == null || ItemEventHandler.filling
-			|| ItemEventHandler.swapQueue > 0 || ItemEventHandler.fillItemMatrix != ItemEventHandler.FILL_IEM_MATRIX_COMPLETE
+		if (!GamePlayController.isPlay || ItemEventHandler.itemMatrix == null || ItemEventHandler.Busy()
 			|| instructing || ComboController.instructing) {
 			idle = 0;
 			return;

@@ -24,18 +24,16 @@ public class FBResult
 
 public class FBPost
 {
-	public string id, toId, link, name, caption, description, picture, actionName, actionLink, reference;
+	public string link, name;
 }
 
 public class SPFacebook : SA_Singleton<SPFacebook>
 {
 	public event Action OnInitCompleteAction;
 	public event Action<bool> OnFocusChangedAction;
-	public event Action<FBResult> OnAuthCompleteAction, OnPostingCompleteAction, OnAppRequestCompleteAction;
+	public event Action<FBResult> OnAuthCompleteAction, OnPostingCompleteAction;
 
-	public bool IsInited;
-	public string UserId;
-	public string[] Scopes = new string[0];
+	string UserId;
 	public List<FBPost> Posts = new List<FBPost> ();
 	public List<string> AppRequests = new List<string> ();
 
@@ -54,7 +52,6 @@ public class SPFacebook : SA_Singleton<SPFacebook>
 	{
 		Application.focusChanged -= FocusChanged;
 		Application.focusChanged += FocusChanged;
-		IsInited = true;
 		if (OnInitCompleteAction != null) OnInitCompleteAction ();
 	}
 
@@ -66,7 +63,6 @@ public class SPFacebook : SA_Singleton<SPFacebook>
 	public void Login (params string[] scopes)
 	{
 		UserId = "local-user";
-		Scopes = scopes;
 		Console.WriteLine ("[facebook] logged in as " + UserId + " (" + string.Join (",", scopes) + ")");
 		if (OnAuthCompleteAction != null) OnAuthCompleteAction (new FBResult { Text = "{\"user_id\":\"" + UserId + "\"}" });
 	}
@@ -83,26 +79,21 @@ public class SPFacebook : SA_Singleton<SPFacebook>
 		if (!IsLoggedIn) {
 			result.Error = "not logged in";
 		} else {
-			FBPost post = new FBPost { id = UserId + "_post" + (Posts.Count + 1), toId = toId, link = link, name = name, caption = caption,
-				description = description, picture = picture, actionName = actionName, actionLink = actionLink, reference = reference };
-			Posts.Add (post);
-			result.Text = post.id;
-			Console.WriteLine ("[facebook] post " + post.id + ": " + name + " " + link + " " + picture);
+			Posts.Add (new FBPost { link = link, name = name });
+			result.Text = UserId + "_post" + Posts.Count;
+			Console.WriteLine ("[facebook] post " + result.Text + ": " + name + " " + link + " " + picture);
 		}
 		if (OnPostingCompleteAction != null) OnPostingCompleteAction (result);
 	}
 
 	public void AppRequest (string message)
 	{
-		FBResult result = new FBResult ();
 		if (!IsLoggedIn) {
-			result.Error = "not logged in";
-		} else {
-			AppRequests.Add (message);
-			result.Text = "request" + AppRequests.Count;
-			Console.WriteLine ("[facebook] app request: " + message);
+			Console.WriteLine ("[facebook] app request failed: not logged in");
+			return;
 		}
-		if (OnAppRequestCompleteAction != null) OnAppRequestCompleteAction (result);
+		AppRequests.Add (message);
+		Console.WriteLine ("[facebook] app request: " + message);
 	}
 }
 

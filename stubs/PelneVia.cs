@@ -122,15 +122,10 @@ namespace VGLib
 	{
 		public static PelneVia.DataInfo dataInfo { get { return PelneVia.pelneVia.dataInfo; } }
 		public static PelneVia.RewardInfo rewardInfo { get { return PelneVia.pelneVia.rewardInfo; } }
-		public static string RateURL { get { return PelneVia.pelneVia.RateURL; } }
 		public static List<InstallItem> InstallApp { get { return PelneVia.pelneVia.InstallApp; } }
-		public static Sprite[] IconInstallAppList { get { return PelneVia.pelneVia.IconInstallAppList; } }
-		public static PelneVia.Videos VideoAds { get { return PelneVia.pelneVia.VideoAds; } }
 		public static void SendEvent (string category, string action, string label) { PelneVia.pelneVia.SendEvent (category, action, label); }
-		public static void SendLogScreen (string name) { PelneVia.pelneVia.SendLogScreen (name); }
 		public static void Rate () { PelneVia.pelneVia.Rate (); }
 		public static void HideBanner () { PelneVia.pelneVia.HideBanner (); }
-		public static void ShowInterstitial () { PelneVia.pelneVia.ShowInterstitial (); }
 		public static bool IsInternetConnection () { return PelneVia.pelneVia.IsInternetConnection (); }
 	}
 }

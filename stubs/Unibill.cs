@@ -7,23 +7,19 @@ public enum UnibillState { SUCCESS, SUCCESS_WITH_ERRORS, CRITICAL_ERROR }
 
 public class PurchasableItem
 {
-	public string Id, name, description, localizedPriceString;
+	public string Id, name, localizedPriceString;
 	public decimal gold;
 
-	public PurchasableItem (string id, string name, string description, string price, decimal gold)
+	public PurchasableItem (string id, string name, string price, decimal gold)
 	{
 		Id = id;
 		this.name = name;
-		this.description = description;
 		localizedPriceString = price;
 		this.gold = gold;
 	}
 }
 
-public class PurchaseEvent
-{
-	public PurchasableItem PurchasedItem;
-}
+public class PurchaseEvent { }
 
 public static class Unibiller
 {
@@ -36,9 +32,9 @@ public static class Unibiller
 
 	// The store's catalogue: coin packs, each crediting "gold" when bought.
 	public static PurchasableItem[] AllPurchasableItems = {
-		new PurchasableItem ("coins.small", "Bag of Coins", "100 gold", "$0.99", 100),
-		new PurchasableItem ("coins.medium", "Chest of Coins", "550 gold", "$4.99", 550),
-		new PurchasableItem ("coins.large", "Vault of Coins", "1200 gold", "$9.99", 1200)
+		new PurchasableItem ("coins.small", "Bag of Coins", "$0.99", 100),
+		new PurchasableItem ("coins.medium", "Chest of Coins", "$4.99", 550),
+		new PurchasableItem ("coins.large", "Vault of Coins", "$9.99", 1200)
 	};
 
 	public static void Initialise ()
@@ -75,7 +71,7 @@ public static class Unibiller
 		PlayerPrefs.SetInt (COUNT_KEY + id, GetPurchaseCount (item) + 1);
 		SetBalance ("gold", GetCurrencyBalance ("gold") + item.gold);
 		Console.WriteLine ("[iap] purchased " + id);
-		if (onPurchaseCompleteEvent != null) onPurchaseCompleteEvent (new PurchaseEvent { PurchasedItem = item });
+		if (onPurchaseCompleteEvent != null) onPurchaseCompleteEvent (new PurchaseEvent ());
 	}
 
 	public static void restoreTransactions ()

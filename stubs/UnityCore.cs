@@ -26,9 +26,6 @@ namespace UnityEngine
 		public static bool GetButtonDown(string name) { return name == "0" && down; }
 		public static bool GetButton(string name) { return name == "0" && held; }
 		public static bool GetButtonUp(string name) { return name == "0" && up; }
-		public static bool GetMouseButtonDown(int b) { return b == 0 && down; }
-		public static bool GetMouseButton(int b) { return b == 0 && held; }
-		public static bool GetMouseButtonUp(int b) { return b == 0 && up; }
 		public static bool GetKeyDown(KeyCode key) { return keys.Contains(key); }
 	}
 
@@ -79,8 +76,6 @@ namespace UnityEngine
 		public static void SetInt(string key, int value) { Set(key, "i:" + value); }
 		public static string GetString(string key, string defaultValue = "") { return Get(key, "s:") ?? defaultValue; }
 		public static void SetString(string key, string value) { Set(key, "s:" + value); }
-		public static bool HasKey(string key) { return D.ContainsKey(key); }
-		public static void DeleteAll() { D.Clear(); Save(); }
 		public static void Save()
 		{
 			Directory.CreateDirectory(Application.persistentDataPath);
@@ -117,27 +112,24 @@ namespace UnityEngine
 
 	public static class Resources
 	{
-		public static Object Load(string path)
+		public static T Load<T>(string path) where T : Object
 		{
 			string f = Path.Combine(AppContext.BaseDirectory, "Resources", path + ".txt");
-			return System.IO.File.Exists(f) ? new TextAsset(System.IO.File.ReadAllText(f)) { name = Path.GetFileName(path) } : null;
+			return System.IO.File.Exists(f) ? new TextAsset(System.IO.File.ReadAllText(f)) { name = Path.GetFileName(path) } as T : null;
 		}
-		public static T Load<T>(string path) where T : Object { return Load(path) as T; }
 	}
 
+	// Done when made (a file is read at once, other URLs fail at once): a coroutine that yields one goes on next frame.
 	public class WWW : IDisposable
 	{
-		public string url, error;
+		public string error;
 		public byte[] bytes;
-		public bool isDone = true;
 		public WWW(string url)
 		{
-			this.url = url;
 			if (!url.StartsWith("file://")) { error = "Couldn't resolve host: no network"; return; }
 			try { bytes = System.IO.File.ReadAllBytes(Uri.UnescapeDataString(url.Substring(7))); }
 			catch (Exception e) { error = e.Message; }
 		}
-		public string text { get { return bytes == null ? "" : Encoding.UTF8.GetString(bytes); } }
 		public void Dispose() { }
 	}
 }

@@ -103,7 +103,7 @@ namespace UnityEngine
 						if ((object)b != null && b.started && b.enabled && !b.dead && g.activeInHierarchy) Call(b, "Update");
 					}
 			foreach (Coroutine c in cos.ToArray())
-				if (!c.done && Time.frameCount >= c.frame && Time.t >= c.until && (c.wait == null || c.wait.done) && (c.www == null || c.www.isDone))
+				if (!c.done && Time.frameCount >= c.frame && Time.t >= c.until && (c.wait == null || c.wait.done))
 					Step(c);
 			cos.RemoveAll(c => c.done);
 			foreach (KeyValuePair<Object, double> d in destroys.ToArray())
@@ -238,11 +238,10 @@ namespace UnityEngine
 				return;
 			}
 			c.frame = Time.frameCount + 1;
-			c.until = 0; c.wait = null; c.www = null;
+			c.until = 0; c.wait = null;
 			if (y is WaitForSeconds) c.until = Time.t + ((WaitForSeconds)y).s;
 			else if (y is Coroutine) c.wait = (Coroutine)y;
 			else if (y is IEnumerator) c.wait = c.owner.StartCoroutine((IEnumerator)y);
-			else if (y is WWW) c.www = (WWW)y;
 		}
 
 		// Instantiate: copy the hierarchy, then every component's fields with references into it remapped.
@@ -261,7 +260,7 @@ namespace UnityEngine
 								if (t != typeof(Transform) || (f.Name != "up" && f.Name != "kids"))
 									f.SetValue(kv.Value, Remap(f.GetValue(kv.Key), map));
 			copy.name = src.name + "(Clone)";
-			if (pos != null) { copy.transform.localPosition = pos.Value; copy.transform.rotation = rot; }
+			if (pos != null) { copy.transform.localPosition = pos.Value; copy.transform.localEulerAngles = rot.eulerAngles; }
 			if (copy.self) Switch(copy, true);
 			return (Object)map[o];
 		}
@@ -296,10 +295,10 @@ namespace UnityEngine
 					for (int i = 0; i < a.Length; i++) a.SetValue(Remap(a.GetValue(i), map), i);
 				return a;
 			}
-			if (v is UnityEventBase) {
-				UnityEventBase e = (UnityEventBase)Activator.CreateInstance(t, true);
-				foreach (Delegate d in ((UnityEventBase)v).calls)
-					e.calls.Add(d.Target != null && map.TryGetValue(d.Target, out m) ? Delegate.CreateDelegate(d.GetType(), m, d.Method) : d);
+			if (v is UnityEvent) {
+				UnityEvent e = (UnityEvent)Activator.CreateInstance(t, true);
+				foreach (UnityAction d in ((UnityEvent)v).calls)
+					e.calls.Add(d.Target != null && map.TryGetValue(d.Target, out m) ? (UnityAction)Delegate.CreateDelegate(typeof(UnityAction), m, d.Method) : d);
 				return e;
 			}
 			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) {

@@ -19,7 +19,6 @@ namespace UnityEngine
 		public override bool Equals(object o) { return o == null ? dead : ReferenceEquals(this, o); }
 		public override int GetHashCode() { return base.GetHashCode(); }
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
-		public static Object Instantiate(Object original) { return Engine.Clone(original, null); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Engine.Clone(original, position, rotation); }
 		public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Clone(original, null); }
 		public static void Destroy(Object obj, float t = 0) { if ((object)obj != null) Engine.destroys.Add(new KeyValuePair<Object, double>(obj, Time.t + t)); }
@@ -35,14 +34,13 @@ namespace UnityEngine
 		internal List<Component> comps = new List<Component>();
 		internal bool keep, self = true;
 		public string tag = "Untagged";
-		public GameObject(string name = "New Game Object") : this(name, true) { }
+		public GameObject(string name) : this(name, true) { }
 		internal GameObject(string name, bool withTransform)
 		{
 			this.name = name;
 			Engine.objects.Add(this);
 			if (withTransform) AddComponent<Transform>();
 		}
-		public GameObject gameObject { get { return this; } }
 		public Transform transform { get { return (Transform)comps[0]; } }
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
@@ -72,26 +70,7 @@ namespace UnityEngine
 			return c;
 		}
 		public T GetComponent<T>() { foreach (Component c in comps) if (c is T) return (T)(object)c; return default(T); }
-		public Component GetComponent(Type t) { foreach (Component c in comps) if (t.IsInstanceOfType(c)) return c; return null; }
 		public T[] GetComponents<T>() { List<T> l = new List<T>(); foreach (Component c in comps) if (c is T) l.Add((T)(object)c); return l.ToArray(); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
-		{
-			List<T> l = new List<T>();
-			Collect(l, includeInactive);
-			return l.ToArray();
-		}
-		void Collect<T>(List<T> l, bool all)
-		{
-			if (!all && !activeInHierarchy) return;
-			foreach (Component c in comps) if (c is T) l.Add((T)(object)c);
-			foreach (Transform t in transform.kids) t.gameObject.Collect(l, all);
-		}
-		public T GetComponentInChildren<T>() { T[] a = GetComponentsInChildren<T>(); return a.Length > 0 ? a[0] : default(T); }
-		public static GameObject Find(string name)
-		{
-			foreach (GameObject g in Engine.objects) if (g.name == name && g.activeInHierarchy) return g;
-			return null;
-		}
 		public void SendMessageUpwards(string method, object arg = null)
 		{
 			bool got = false;
@@ -110,18 +89,12 @@ namespace UnityEngine
 		public GameObject gameObject { get { return go; } }
 		public Transform transform { get { return go.transform; } }
 		public override string name { get { return go.name; } set { go.name = value; } }
-		public string tag { get { return go.tag; } set { go.tag = value; } }
 		public Renderer renderer { get { return go.renderer; } }
-		public ParticleSystem particleSystem { get { return go.particleSystem; } }
 		public T GetComponent<T>() { return go.GetComponent<T>(); }
-		public Component GetComponent(Type t) { return go.GetComponent(t); }
-		public T[] GetComponents<T>() { return go.GetComponents<T>(); }
-		public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return go.GetComponentsInChildren<T>(includeInactive); }
 		public void SendMessageUpwards(string method, object arg = null) { go.SendMessageUpwards(method, arg); }
 	}
 
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		internal Transform up;
 		internal List<Transform> kids = new List<Transform>();
@@ -134,46 +107,26 @@ namespace UnityEngine
 			if ((object)up != null) up.kids[up.kids.IndexOf(o)] = this;
 			foreach (Transform k in kids) k.up = this;
 		}
-		public Transform parent { get { return up; } set { SetParent(value); } }
+		public Transform parent { get { return up; } }
 		public Transform root { get { return (object)up == null ? this : up.root; } }
 		public Vector3 position
 		{
 			get { return (object)up == null ? localPosition : up.position + localPosition; }
 			set { localPosition = (object)up == null ? value : value - up.position; }
 		}
-		public Vector3 eulerAngles
-		{
-			get { return (object)up == null ? localEulerAngles : up.eulerAngles + localEulerAngles; }
-			set { localEulerAngles = (object)up == null ? value : value - up.eulerAngles; }
-		}
-		public Quaternion rotation
-		{
-			get { Vector3 e = eulerAngles; return Quaternion.Euler(e.x, e.y, e.z); }
-			set { eulerAngles = value.eulerAngles; }
-		}
 		public void Rotate(float x, float y, float z) { localEulerAngles.z = Mathf.Repeat(localEulerAngles.z + z, 360); }
 		public void SetParent(Transform p, bool worldPositionStays = true)
 		{
 			bool was = gameObject.activeInHierarchy;
-			Vector3 pos = position, e = eulerAngles;
+			Vector3 pos = position;
 			if ((object)up != null) up.kids.Remove(this);
 			up = p;
 			if ((object)p != null) p.kids.Add(this);
-			if (worldPositionStays) { position = pos; eulerAngles = e; }
+			if (worldPositionStays) position = pos;
 			Engine.Changed(gameObject, was);
 		}
 		public int childCount { get { return kids.Count; } }
 		public Transform GetChild(int i) { return kids[i]; }
-		public Transform Find(string path)
-		{
-			Transform t = this;
-			foreach (string n in path.Split('/')) {
-				t = t.kids.Find(k => k.name == n);
-				if ((object)t == null) return null;
-			}
-			return t;
-		}
-		public IEnumerator GetEnumerator() { return kids.ToArray().GetEnumerator(); }
 	}
 
 	public class RectTransform : Transform
@@ -220,7 +173,6 @@ namespace UnityEngine
 		internal int frame;
 		internal double until;
 		internal Coroutine wait;
-		internal WWW www;
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -244,7 +196,6 @@ namespace UnityEngine
 			foreach (Coroutine c in cos.ToArray())
 				if (c.it.GetType().Name.StartsWith("<" + methodName + ">")) Stop(c);
 		}
-		public void StopCoroutine(Coroutine c) { if (c != null) Stop(c); }
 		public void StopAllCoroutines() { foreach (Coroutine c in cos.ToArray()) Stop(c); }
 		void Stop(Coroutine c) { c.done = true; cos.Remove(c); }
 	}
@@ -293,15 +244,14 @@ namespace UnityEngine
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public bool mute, loop;
-		public float volume = 1;
+		public bool loop;
 		public bool isPlaying { get; private set; }
 		public void Play() { isPlaying = Record(clip); }
 		public void Stop() { isPlaying = false; }
 		public void PlayOneShot(AudioClip clip, float volumeScale = 1) { Record(clip); }
 		bool Record(AudioClip c)
 		{
-			if (mute || (object)c == null || !enabled || !gameObject.activeInHierarchy) return false;
+			if ((object)c == null || !enabled || !gameObject.activeInHierarchy) return false;
 			Engine.Sounds.Add(c.name);
 			return true;
 		}

@@ -5,7 +5,6 @@ using UnityEngine;
 public static class Vungle
 {
 	public const double adSeconds = 30;
-	public static int adsPlayed;
 
 	public static event Action onAdStartedEvent, onAdFinishedEvent, onCachedAdAvailableEvent;
 	public static event Action<double, double> onAdViewedEvent;
@@ -21,7 +20,6 @@ public static class Vungle
 			Console.WriteLine ("[ads] vungle: no ad available");
 			return;
 		}
-		adsPlayed++;
 		Console.WriteLine ("[ads] vungle ad played (" + adSeconds + " s)");
 		if (onAdStartedEvent != null) onAdStartedEvent ();
 		if (onAdViewedEvent != null) onAdViewedEvent (adSeconds, adSeconds);
@@ -32,7 +30,6 @@ public static class Vungle
 
 	public static void Reset ()
 	{
-		adsPlayed = 0;
 		onAdStartedEvent = onAdFinishedEvent = onCachedAdAvailableEvent = null;
 		onAdViewedEvent = null;
 	}

@@ -1,27 +1,33 @@
 using UnityEngine;
 using System.Collections;
-using System.Collections.Generic;
 
 namespace mellania
 {
 	public static class Common
 	{
-		// Moves obj to a world position over duration seconds; ends early when the object is gone.
+		// Each takes obj's world position, local position or local scale to target over duration seconds,
+		// ending within epsilon of it, or early when the object is gone.
 		public static IEnumerator MoveObject(GameObject obj, Vector3 target, float duration, float epsilon)
 		{
-			return Move(obj, target, duration, epsilon, false);
+			return Tween(obj, target, duration, epsilon, t => t.position, (t, v) => t.position = v);
 		}
 
 		public static IEnumerator MoveLocalObject(GameObject obj, Vector3 target, float duration, float epsilon)
 		{
-			return Move(obj, target, duration, epsilon, true);
+			return Tween(obj, target, duration, epsilon, t => t.localPosition, (t, v) => t.localPosition = v);
 		}
 
-		static IEnumerator Move(GameObject obj, Vector3 target, float duration, float epsilon, bool local)
+		public static IEnumerator ScaleLocalObject(GameObject obj, Vector3 target, float duration, float epsilon)
+		{
+			return Tween(obj, target, duration, epsilon, t => t.localScale, (t, v) => t.localScale = v);
+		}
+
+		static IEnumerator Tween(GameObject obj, Vector3 target, float duration, float epsilon,
+			System.Func<Transform, Vector3> get, System.Action<Transform, Vector3> set)
 		{
 			if (obj == null)
 				yield break;
-			Vector3 start = local ? obj.transform.localPosition : obj.transform.position;
+			Vector3 start = get(obj.transform);
 			float t = 0;
 			while (obj != null) {
 				t += Time.deltaTime;
@@ -29,30 +35,9 @@ namespace mellania
 				Vector3 p = Vector3.Lerp(start, target, k);
 				if (k >= 1 || Vector3.Distance(p, target) < epsilon)
 					p = target;
-				if (local)
-					obj.transform.localPosition = p;
-				else
-					obj.transform.position = p;
+				set(obj.transform, p);
 				if (p == target)
 					yield break;
-				yield return null;
-			}
-		}
-
-		public static IEnumerator ScaleLocalObject(GameObject obj, Vector3 target, float duration, float epsilon)
-		{
-			if (obj == null)
-				yield break;
-			Vector3 start = obj.transform.localScale;
-			float t = 0;
-			while (obj != null) {
-				t += Time.deltaTime;
-				float k = duration > 0 ? Mathf.Clamp01(t / duration) : 1;
-				obj.transform.localScale = Vector3.Lerp(start, target, k);
-				if (k >= 1) {
-					obj.transform.localScale = target;
-					yield break;
-				}
 				yield return null;
 			}
 		}

@@ -29,7 +29,7 @@ namespace mellania.models
 			return Parse(asset.text);
 		}
 
-		public static Level Parse(string text)
+		static Level Parse(string text)
 		{
 			Level conf = new Level();
 			string[] lines = text.Replace("\r", "").Split('\n');
