@@ -58,7 +58,7 @@ public class ModeTests : World
 	public void ArcadeFailsWhenTheTimeRunsOutThenWinsWithPlatesAndStarCookie()
 	{
 		Play(1);
-		Assert.Equal("Level 1: Clear 5 plates and collect 1 star cookies in 90 seconds", Text("mission"));
+		Assert.Equal("Level 1: Clear 5 plates and collect 2 star cookies in 90 seconds", Text("mission"));
 		Assert.Equal("arcadeTopbar", Obj("topbar").GetComponent<Image>().sprite.name);
 		Do("wait 2");
 		Bar("arcadeTimer").fillAmount = 0.01f;
@@ -71,6 +71,12 @@ public class ModeTests : World
 		Assert.True(Bar("arcadeTimer").fillAmount > 0.95f);
 		foreach (string at in new[] {"2 2", "2 5", "2 5", "5 2", "5 5"})
 			Do("drop popcorn " + at, "wait 2");
+		// Each star that reaches the bottom is collected; only the last one ends play.
+		for (int i = 0; i < 8 && ArcadeHandler.GetNumberMellaNia() == 2; i++)
+			Do("drop popcorn 7 " + (Find(Cookie.cookie) ?? new[] {0, 0})[1], "wait 2");
+		Do("wait 6");
+		Assert.True(GamePlayController.isPlay);
+		Assert.Equal("1", Text("targetRemainTxt"));
 		for (int i = 0; i < 8 && GamePlayController.isPlay; i++)
 			Do("drop popcorn 7 " + (Find(Cookie.cookie) ?? new[] {0, 0})[1], "wait 2");
 		Assert.False(GamePlayController.isPlay);
@@ -100,7 +106,7 @@ public class ModeTests : World
 		Do("drop spider 5 5", "wait 2");
 		Assert.NotNull(Find(Cookie.cookie));
 		Do("wait 8");
-		Assert.Equal("1", Text("targetRemainTxt"));
+		Assert.Equal("2", Text("targetRemainTxt"));
 		Assert.True(Obj("starTarget").activeSelf && !Obj("plateTarget").activeSelf);
 	}
 
