@@ -278,6 +278,8 @@ public class ArcadeHandler : MonoBehaviour {
 	/// <param name="moveDuration">Move duration.</param>
 	private IEnumerator HandleCollectMellaNia(GameObject obj, float scaleDuration, float moveDuration) {
 		Debug.Log ("HandleCollectMellaNia");
+		// Only the last star's collect ends the level, even when an earlier star lands after it.
+		bool last = numberMellaNia == 0;
 		if (obj != null) {
 			Vector3 newPosition = new Vector3(obj.transform.localPosition.x, 
 				obj.transform.localPosition.y - 1, 
@@ -306,7 +308,7 @@ public class ArcadeHandler : MonoBehaviour {
 			obj.SetActive(false);
 			Destroy(obj, 3);
 
-			if (numberMellaNia == 0) {
+			if (last) {
 				mellaNiaObject.SetActive(false);
 				GameObject finishObj = Instantiate(finishPrefab, new Vector3(0, 0, 0), Quaternion.identity) as GameObject;
 				if (finishObj != null) {

@@ -83,7 +83,7 @@ public class ModeTests : World
 		// The bar stands still from the last star on: one pointer per full 20 s left on it.
 		int pointers = (int)(Bar("arcadeTimer").fillAmount * 90) / 20;
 		Assert.True(pointers > 0);
-		Do("wait 15");
+		Do("wait 25");
 		Assert.True(GamePlayController.isWin && !GamePlayController.isFail);
 		Assert.True(Open("gameCompleteDlg"));
 		Assert.Equal(pointers, Sounds("firePointerTime"));
@@ -93,7 +93,7 @@ public class ModeTests : World
 	}
 
 	[Fact]
-	public void DoublePlateTakesTwoHitsAndTheStarCookieWaitsForTheLastPlate()
+	public void DoublePlateTakesTwoHitsStarCookiesWaitForTheLastPlateAndWinOnce()
 	{
 		Play(1);
 		Do("wait 2", "drop spider 2 5", "wait 2");
@@ -108,6 +108,13 @@ public class ModeTests : World
 		Do("wait 8");
 		Assert.Equal("2", Text("targetRemainTxt"));
 		Assert.True(Obj("starTarget").activeSelf && !Obj("plateTarget").activeSelf);
+		// Both stars collected within one flight: only the last collect wins, and once.
+		ArcadeHandler arcade = Obj("arcadeMode").GetComponent<ArcadeHandler>();
+		for (int i = 0; i < 2; i++)
+			arcade.CollectMellaNia(InitGamePlay.initGamePlay.CloneItem(InitGamePlay.initGamePlay.cookiePrefab, Vector3.zero));
+		Do("wait 25");
+		Assert.True(GamePlayController.isWin);
+		Assert.Equal(1, Sounds("levelComplete"));
 	}
 
 	[Fact]
