@@ -58,6 +58,11 @@ public static class Host
 	{
 		switch (a.Length > 0 ? a[0] : "") {
 		case "play" when a.Length == 2:
+			// The map offers only the levels there are.
+			if (Resources.Load<TextAsset>("Levels/" + a[1]) == null) {
+				Say("no level " + a[1]);
+				break;
+			}
 			InitGamePlay.currentLevel = int.Parse(a[1]);
 			Load("GamePlay");
 			break;
