@@ -111,7 +111,7 @@ public class ChallengeHandler : MonoBehaviour {
 				animalCatchedText.text = animalCatched.ToString();
 			}
 			
-			score += scoreEachAnimal;
+			StartCoroutine (HandleBonusScore (scoreEachAnimal));
 			
 			// Destruction is delayed 3 s.
 			Destroy(obj, 3.0f);

@@ -164,6 +164,7 @@ public class ModeTests : World
 		Assert.Equal("Level 3: Catch as many animals as you can in 60 seconds", Text("mission"));
 		Do("wait 2", "drop spider " + At("animal"), "wait 8");
 		Assert.Equal("1", Text("challengeAnimalsTxt"));
+		Assert.Equal(ChallengeHandler.GetScore().ToString(), Text("challengeScore"));
 		Bar("challengeTimer").fillAmount = 0.01f;
 		Do("wait 4");
 		Assert.True(GamePlayController.isWin && Open("gameCompleteDlg"));
