@@ -62,5 +62,6 @@ public class ShopController : MonoBehaviour {
 		PopupController.popup.StartCoroutine (PopupController.popup.DropOutDialog (cartHandler.shopDlg, PopupController.dropOutDuration));
 		GamePlayController.isPlay = true;
 		cartHandler.gameObject.SetActive (true);
+		cartHandler.UpdateItemInCart ();
 	}
 }

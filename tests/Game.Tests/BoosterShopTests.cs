@@ -153,12 +153,30 @@ public class BoosterShopTests : World
 		Assert.Equal("0", Txt("shopCoin"));
 	}
 
+	static bool HasCoin(int r, int c) => !Empty(r, c) && Common.GetChildGameObjectByName(ItemEventHandler.itemMatrix[r, c].GetGameObject(), "coin") != null;
+
+	// A swap of the piece at r c with a neighbour that puts it in a line, by the game's own line check.
+	static string SwapIntoLine(int r, int c)
+	{
+		Cookie[,] m = ItemEventHandler.itemMatrix;
+		foreach (int[] d in new[] {new[] {0, 1}, new[] {0, -1}, new[] {1, 0}, new[] {-1, 0}}) {
+			int r2 = r + d[0], c2 = c + d[1];
+			if (r2 < 0 || c2 < 0 || r2 >= Level.row || c2 >= Level.col || !ItemHandler.IsMovable(m[r, c]) || !ItemHandler.IsMovable(m[r2, c2]))
+				continue;
+			(m[r, c], m[r2, c2]) = (m[r2, c2], m[r, c]);
+			bool line = ItemHandler.MatchAt(m, r2, c2);
+			(m[r, c], m[r2, c2]) = (m[r2, c2], m[r, c]);
+			if (line)
+				return "swap " + r + " " + c + " " + r2 + " " + c2;
+		}
+		return null;
+	}
+
 	[Fact]
 	public void ACoinEatenFliesToTheShopButtonAndIsKept()
 	{
 		Play(1, new Cart {spider = 2}, true);
-		int at = Enumerable.Range(0, 72).First(i => !Empty(i / 8, i % 8)
-			&& Common.GetChildGameObjectByName(ItemEventHandler.itemMatrix[i / 8, i % 8].GetGameObject(), "coin") != null);
+		int at = Enumerable.Range(0, 72).First(i => HasCoin(i / 8, i % 8));
 		Do("drop spider " + at / 8 + " " + at % 8, "wait 0.2");
 		Assert.NotNull(Live("flyingCoin(Clone)"));
 		Do("wait 6");
@@ -166,7 +184,12 @@ public class BoosterShopTests : World
 		Assert.Equal(new[] {1, 1, 0, 0}, Saved());
 		Assert.Equal("1", ShopLabel());
 		Host.Boot(dataPath);
+		Do("seed 1");
 		Play(1);
 		Assert.Equal(new[] {"1", "1"}, new[] {ShopLabel(), Txt("spiderCount")});
+		// A coin taken by a swap, and the shop opened and closed while it flies: the button shows the saved count.
+		Do(Enumerable.Range(0, 72).Where(i => HasCoin(i / 8, i % 8)).Select(i => SwapIntoLine(i / 8, i % 8)).First(w => w != null), "wait 1", "click shopBtn", "click closeShopBtn", "wait 1");
+		Assert.Equal(2, Saved()[0]);
+		Assert.Equal("2", ShopLabel());
 	}
 }
