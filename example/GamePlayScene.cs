@@ -7,6 +7,7 @@ static class GamePlayScene
 {
 	public static void Build()
 	{
+		Kit.Bars.Clear();
 		// Dialogs and popups
 		GamePlayController game = Kit.Add<GamePlayController>("GamePlayController");
 		PopupController popup = Kit.Add<PopupController>("PopupController");
@@ -97,7 +98,7 @@ static class GamePlayScene
 		topbar.topbarBg = topbar.gameObject.AddComponent<Image>();
 		topbar.topbarBgSources = new Sprite[] {new Sprite("arcadeTopbar"), new Sprite("puzzleTopbar")};
 		ScoreProgressController progress = Kit.Add<ScoreProgressController>("scoreProgress", topbar.gameObject);
-		progress.progress = progress.gameObject.AddComponent<Image>();
+		progress.progress = Kit.Bar(progress.gameObject.AddComponent<Image>());
 		progress.progress.fillAmount = 0;
 
 		ArcadeHandler arcade = Mode<ArcadeHandler>("arcadeMode");
@@ -111,7 +112,7 @@ static class GamePlayScene
 		arcade.plateObject = Kit.Sprite("plateTarget", arcade.targetRemainObject, -1, 0);
 		arcade.mellaNiaObject = Hidden(Kit.Sprite("starTarget", arcade.targetRemainObject, -1, 0));
 		arcade.finishPrefab = PrefabSprite("arcadeFinish", 8);
-		arcade.timerProgress = Kit.Add<Image>("arcadeTimer", a);
+		arcade.timerProgress = Kit.Bar(Kit.Add<Image>("arcadeTimer", a));
 		arcade.clock = Clock("arcadeClock", a);
 
 		PuzzleHandler puzzle = Mode<PuzzleHandler>("puzzleMode");
@@ -203,7 +204,7 @@ static class GamePlayScene
 		h.catchAnimal = Kit.Sprite(prefix + "Animals", g, 2, 0);
 		h.animalCatchedText = Kit.Label(prefix + "AnimalsTxt", h.catchAnimal);
 		h.bestCatchedText = Kit.Label(prefix + "BestCatch", g);
-		h.timerProgress = Kit.Add<Image>(prefix + "Timer", g);
+		h.timerProgress = Kit.Bar(Kit.Add<Image>(prefix + "Timer", g));
 		h.clock = Clock(prefix + "Clock", g);
 		h.animalName = "animal";
 		return h;

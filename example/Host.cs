@@ -181,6 +181,16 @@ public static class Host
 		return t.gameObject.name;
 	}
 
+	// A button's label is named by its button; a label inside a cloned prefab, by that prefab too.
+	static string Name(GameObject g)
+	{
+		Transform t = g.name == "Text" && g.transform.parent != null ? g.transform.parent : g.transform;
+		for (Transform p = t.parent; p != null; p = p.parent)
+			if (p.gameObject.name.EndsWith("(Clone)"))
+				return p.gameObject.name.Replace("(Clone)", "/") + t.gameObject.name;
+		return t.gameObject.name;
+	}
+
 	static void Show()
 	{
 		List<GameObject> live = Engine.Objects.Where(g => g.activeInHierarchy).ToList();
@@ -189,7 +199,8 @@ public static class Host
 		Say("buttons: " + string.Join(", ", live.Where(g => g.GetComponent<Button>() != null).Select(g => g.name + (g.GetComponent<Button>().interactable ? "" : "(off)"))));
 		var texts = live.Where(g => g.GetComponent<Text>() != null && !string.IsNullOrEmpty(g.GetComponent<Text>().text));
 		foreach (var grp in texts.GroupBy(Group))
-			Say("  " + grp.Key + "> " + string.Join(" | ", grp.Select(g => (g.name == "Text" && g.transform.parent != null ? g.transform.parent.gameObject.name : g.name) + ": " + g.GetComponent<Text>().text.Replace("\n", " / "))));
+			Say("  " + grp.Key + "> " + string.Join(" | ", grp.Select(g => Name(g) + ": " + g.GetComponent<Text>().text.Replace("\n", " / "))));
+		Say("bars: " + string.Join(" | ", live.Select(g => g.GetComponent<Image>()).Where(Kit.Bars.Contains).Select(i => i.gameObject.name + " " + i.fillAmount.ToString("0.00"))));
 		if (Engine.CurrentScene == "GamePlay" && ItemEventHandler.itemMatrix != null) {
 			Say("level " + InitGamePlay.currentLevel + " mode " + InitGamePlay.GAME_MODE + "  play=" + GamePlayController.isPlay + " win=" + GamePlayController.isWin + " fail=" + GamePlayController.isFail);
 			StringBuilder s = new StringBuilder("    ");

@@ -1,10 +1,20 @@
 // Scene-building helpers (the editor's part): named objects, sprites, labels, buttons, prefabs.
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 
 public static class Kit
 {
+	// The Images a scene fills as bars (the editor's Filled type), listed by `show`.
+	public static readonly List<Image> Bars = new List<Image>();
+
+	public static Image Bar(Image i)
+	{
+		Bars.Add(i);
+		return i;
+	}
+
 	public static GameObject Obj(string name, GameObject parent = null, float x = 0, float y = 0)
 	{
 		GameObject go = new GameObject(name);

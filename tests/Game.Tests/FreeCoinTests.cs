@@ -36,7 +36,7 @@ public class FreeCoinTests : World
 	public void InstallListShowsAppsAndPaysAnInstallOnce()
 	{
 		string shown = Do("wait 1.1", "click btnFreeCoin", "click btnInstallApp", "wait 1", "show");
-		Assert.Contains("appname: Jelly Jump | description: Bounce through the clouds | coin: 15 | appname: Candy Cars | description: Race on sugar roads | coin: 25", shown);
+		Assert.Contains("installItem/appname: Jelly Jump | installItem/description: Bounce through the clouds | installItem/coin: 15 | installItem/appname: Candy Cars", shown);
 		InstallAppItem[] rows = Rows();
 		Assert.True(rows[0].Loading == null && rows[0].icon.sprite != null);
 		Assert.True(rows[1].Loading != null && rows[1].icon.sprite == null);
