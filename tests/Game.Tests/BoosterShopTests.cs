@@ -155,23 +155,6 @@ public class BoosterShopTests : World
 
 	static bool HasCoin(int r, int c) => !Empty(r, c) && Common.GetChildGameObjectByName(ItemEventHandler.itemMatrix[r, c].GetGameObject(), "coin") != null;
 
-	// A swap of the piece at r c with a neighbour that puts it in a line, by the game's own line check.
-	static string SwapIntoLine(int r, int c)
-	{
-		Cookie[,] m = ItemEventHandler.itemMatrix;
-		foreach (int[] d in new[] {new[] {0, 1}, new[] {0, -1}, new[] {1, 0}, new[] {-1, 0}}) {
-			int r2 = r + d[0], c2 = c + d[1];
-			if (r2 < 0 || c2 < 0 || r2 >= Level.row || c2 >= Level.col || !ItemHandler.IsMovable(m[r, c]) || !ItemHandler.IsMovable(m[r2, c2]))
-				continue;
-			(m[r, c], m[r2, c2]) = (m[r2, c2], m[r, c]);
-			bool line = ItemHandler.MatchAt(m, r2, c2);
-			(m[r, c], m[r2, c2]) = (m[r2, c2], m[r, c]);
-			if (line)
-				return "swap " + r + " " + c + " " + r2 + " " + c2;
-		}
-		return null;
-	}
-
 	[Fact]
 	public void ACoinEatenFliesToTheShopButtonAndIsKept()
 	{
@@ -188,7 +171,7 @@ public class BoosterShopTests : World
 		Play(1);
 		Assert.Equal(new[] {"1", "1"}, new[] {ShopLabel(), Txt("spiderCount")});
 		// A coin taken by a swap, and the shop opened and closed while it flies: the button shows the saved count.
-		Do(Enumerable.Range(0, 72).Where(i => HasCoin(i / 8, i % 8)).Select(i => SwapIntoLine(i / 8, i % 8)).First(w => w != null), "wait 1", "click shopBtn", "click closeShopBtn", "wait 1");
+		Do(Swap((m, r, c, r2, c2) => HasCoin(r2, c2) && ItemHandler.MatchAt(m, r2, c2) || HasCoin(r, c) && ItemHandler.MatchAt(m, r, c)), "wait 1", "click shopBtn", "click closeShopBtn", "wait 1");
 		Assert.Equal(2, Saved()[0]);
 		Assert.Equal("2", ShopLabel());
 	}

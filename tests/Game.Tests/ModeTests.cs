@@ -36,23 +36,7 @@ public class ModeTests : World
 	static string At(string decoration) => string.Join(" ", Find(k => Common.GetChildGameObjectByName(k.GetGameObject(), decoration) != null));
 
 	// The first swap of neighbours that makes a line or not, by the game's own line check.
-	static string Swap(bool line)
-	{
-		Cookie[,] m = ItemEventHandler.itemMatrix;
-		for (int r = 0; r < Level.row; r++)
-			for (int c = 0; c < Level.col; c++)
-				for (int d = 0; d < 2; d++) {
-					int r2 = r + d, c2 = c + 1 - d;
-					if (r2 >= Level.row || c2 >= Level.col || !ItemHandler.IsMovable(m[r, c]) || !ItemHandler.IsMovable(m[r2, c2]))
-						continue;
-					(m[r, c], m[r2, c2]) = (m[r2, c2], m[r, c]);
-					bool l = ItemHandler.MatchAt(m, r, c) || ItemHandler.MatchAt(m, r2, c2);
-					(m[r, c], m[r2, c2]) = (m[r2, c2], m[r, c]);
-					if (l == line)
-						return "swap " + r + " " + c + " " + r2 + " " + c2;
-				}
-		return null;
-	}
+	static string Swap(bool line) => Swap((m, r, c, r2, c2) => (ItemHandler.MatchAt(m, r, c) || ItemHandler.MatchAt(m, r2, c2)) == line);
 
 	[Fact]
 	public void ArcadeFailsWhenTheTimeRunsOutThenWinsWithPlatesAndStarCookie()

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using mellania;
+using mellania.models;
 using UnityEngine;
 using Xunit;
 
@@ -24,6 +26,26 @@ public abstract class World : IDisposable
 			output += Host.Do(line);
 		}
 		return output;
+	}
+
+	// The first swap of neighbours, as a command, for which ok holds on the board as the swap leaves it
+	// (the game's own matrix, swapped back after each try); only movable pieces are tried.
+	protected static string Swap(Func<Cookie[,], int, int, int, int, bool> ok)
+	{
+		Cookie[,] m = ItemEventHandler.itemMatrix;
+		for (int r = 0; r < Level.row; r++)
+			for (int c = 0; c < Level.col; c++)
+				for (int d = 0; d < 2; d++) {
+					int r2 = r + d, c2 = c + 1 - d;
+					if (r2 >= Level.row || c2 >= Level.col || !ItemHandler.IsMovable(m[r, c]) || !ItemHandler.IsMovable(m[r2, c2]))
+						continue;
+					(m[r, c], m[r2, c2]) = (m[r2, c2], m[r, c]);
+					bool yes = ok(m, r, c, r2, c2);
+					(m[r, c], m[r2, c2]) = (m[r2, c2], m[r, c]);
+					if (yes)
+						return "swap " + r + " " + c + " " + r2 + " " + c2;
+				}
+		return null;
 	}
 
 	public void Dispose()
