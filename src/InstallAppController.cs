@@ -11,7 +11,7 @@ public class InstallAppController : MonoBehaviour {
 	private bool isLoaded;
 
 	// Use this for initialization
-	void Start () {
+	void Awake () {
 		hasItemInstall = false;
 	}
 

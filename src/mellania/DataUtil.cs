@@ -37,7 +37,7 @@ namespace mellania
 		/// Loads the game from player prefs.
 		///
 		/// <param name="gameState">Game state.</param>
-		public static void LoadGameFromPlayerPref (GameState gameState)
+		public static void LoadGameFromPlayerPref (ref GameState gameState)
 		{
 			Debug.Log ("LoadGameFromPlayerPref");
 			string metaData = PlayerPrefs.GetString ("MetaData", "null");
@@ -60,13 +60,16 @@ namespace mellania
 			fs.Close ();
 		}
 	
-		public static void LoadGameFromFile (GameState gameState)
+		public static void LoadGameFromFile (ref GameState gameState)
 		{
 			if (File.Exists (Application.persistentDataPath + "/PlayerData.dat")) {
 				BinaryFormatter bFormatter = new BinaryFormatter ();
 				FileStream fs = File.Open (Application.persistentDataPath + "/PlayerData.dat", FileMode.Open, FileAccess.Read);
-				gameState = (GameState)bFormatter.Deserialize (fs);
-				fs.Close ();
+				try {
+					gameState = (GameState)bFormatter.Deserialize (fs);
+				} finally {
+					fs.Close ();
+				}
 			}
 		}
 

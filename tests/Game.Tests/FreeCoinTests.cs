@@ -37,6 +37,7 @@ public class FreeCoinTests : World
 	{
 		string shown = Do("wait 1.1", "click btnFreeCoin", "click btnInstallApp", "wait 1", "show");
 		Assert.Contains("installItem/appname: Jelly Jump | installItem/description: Bounce through the clouds | installItem/coin: 15 | installItem/appname: Candy Cars", shown);
+		Assert.True(InstallAppController.hasItemInstall);
 		InstallAppItem[] rows = Rows();
 		Assert.True(rows[0].Loading == null && rows[0].icon.sprite != null);
 		Assert.True(rows[1].Loading != null && rows[1].icon.sprite == null);

@@ -42,9 +42,13 @@ public class StartAndDataTests : World
 		System.Console.SetOut(log);
 		DataUtil.SaveGameToPlayerPref(new GameState());
 		Assert.NotEqual("null", PlayerPrefs.GetString("MetaData", "null"));
-		DataUtil.LoadGameFromPlayerPref(new GameState());
+		GameState loaded = null;
+		DataUtil.LoadGameFromPlayerPref(ref loaded);
+		Assert.NotNull(loaded);
 		DataUtil.SaveGameToFile(new GameState());
-		DataUtil.LoadGameFromFile(new GameState());
+		loaded = null;
+		DataUtil.LoadGameFromFile(ref loaded);
+		Assert.NotNull(loaded);
 		System.Console.SetOut(new System.IO.StreamWriter(System.Console.OpenStandardOutput()) { AutoFlush = true });
 		Assert.DoesNotContain("[error]", log.ToString());
 		Assert.True(System.IO.File.Exists(Application.persistentDataPath + "/PlayerData.dat"));
