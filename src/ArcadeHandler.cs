@@ -354,12 +354,13 @@ public class ArcadeHandler : MonoBehaviour {
 	/// <returns>The score.</returns>
 	private IEnumerator UpdateScore() {
 		if (currentScore < score) {
-			// Counts up in steps of 10, one frame per step; the final text may stop up to 9 short
-			// of score, e.g. 0 to 25 ends at "20".
+			// Counts up in steps of 10, one frame per step, then shows the exact score, e.g. 0 to
+			// 25 shows 0, 10, 20, 25.
 			for (int i = currentScore; i <= score; i += 10) {
 				scoreText.text = i.ToString();
 				yield return null;
 			}
+			scoreText.text = score.ToString();
 			currentScore = score;
 		}
 	}

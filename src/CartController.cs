@@ -26,6 +26,8 @@ public class CartController : MonoBehaviour
 
 	private bool isAddCoin;
 
+	private IEnumerator incCoins;
+
 	private static bool firstLoaded=false;
 	void Start ()
 	{
@@ -37,6 +39,14 @@ public class CartController : MonoBehaviour
 		Vungle.onCachedAdAvailableEvent += onCachedAdAvailable;
 		SetcoinNumber ();
 		SetEnableButton ();
+	}
+
+	/// <summary>
+	/// A count-up stops while the screen is hidden, so the labels show the balance again when it opens.
+	/// </summary>
+	void OnEnable ()
+	{
+		SetcoinNumber ();
 	}
 
 	void OnDestroy ()
@@ -54,12 +64,13 @@ public class CartController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The argument is ignored; the balance shown always comes from CartHandler.cart.coin, so
-	/// callers passing a count change nothing here.
+	/// Shows the count passed in, or the balance in CartHandler.cart.coin when none is passed.
 	/// </summary>
-	private void SetcoinNumber (int coins=0)
+	private void SetcoinNumber (int coins=-1)
 	{
-		coins = CartHandler.cart.coin;
+		if (coins < 0) {
+			coins = CartHandler.cart.coin;
+		}
 		coinNumbers [0].text = coins.ToString ();
 		coinNumbers [1].text = coins.ToString ();
 		coinNumbers [2].text = coins.ToString ();
@@ -191,8 +202,11 @@ public class CartController : MonoBehaviour
 		DataUtil.SaveCartToPlayerPref (CartHandler.KEY_CART, CartHandler.cart);
 
 		SetcoinNumber (preCoin);
-		StopCoroutine ("IEIncCoins");
-		StartCoroutine (IEIncCoins (coin, preCoin));
+		if (incCoins != null) {
+			StopCoroutine (incCoins);
+		}
+		incCoins = IEIncCoins (coin, preCoin);
+		StartCoroutine (incCoins);
 	}
 
 	public void MinusCoin (int coin)

@@ -132,6 +132,7 @@ public class ChallengeHandler : MonoBehaviour {
 				scoreText.text = i.ToString();
 				yield return null;
 			}
+			scoreText.text = score.ToString();
 			currentScore = score;
 		}
 	}

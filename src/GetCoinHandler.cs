@@ -17,6 +17,12 @@ public class GetCoinHandler : MonoBehaviour, IPurchaseListener {
 		
 		UpdateShopItems();
 	}
+
+	void OnDestroy () {
+		if (IAPController.purchaseListener == (IPurchaseListener)this) {
+			IAPController.purchaseListener = null;
+		}
+	}
 	
 	/// <summary>
 	/// Currently only refreshes the item buttons, so callers that also call UpdateShopItems refresh

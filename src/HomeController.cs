@@ -114,6 +114,7 @@ public class HomeController : MonoBehaviour {
 	}
 
 	void OnFBLoggedIn(FBResult result) {
+		SPFacebook.instance.OnAuthCompleteAction -= OnFBLoggedIn;
 		// Buttons switch only if the login actually succeeded.
 		if (SPFacebook.instance.IsLoggedIn) {
 			btnFacebookLogin.SetActive(false); 

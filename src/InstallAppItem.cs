@@ -83,8 +83,8 @@ public class InstallAppItem : MonoBehaviour
 			icon.sprite = Sprite.Create (text2d, new Rect (0.0f, 0.0f, text2d.width, text2d.height), new Vector2 (0.5f, 0.5f));
 			PelneVia.pelneVia.IconInstallAppList [iteminfo.id] = icon.sprite;
 			Destroy (Loading);
-			www.Dispose ();
 		}
+		www.Dispose ();
 
 	}
 

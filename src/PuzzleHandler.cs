@@ -250,6 +250,7 @@ public class PuzzleHandler : MonoBehaviour
                 scoreText.text = i.ToString();
                 yield return null;
             }
+            scoreText.text = score.ToString();
             currentScore = score;
         }
         

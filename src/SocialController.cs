@@ -20,6 +20,7 @@ public class SocialController {
 	}
 	
 	public void LoginFB (Action<FBResult> action = null) {
+		SA_Singleton<SPFacebook>.instance.OnAuthCompleteAction -= OnAuth;
 		SA_Singleton<SPFacebook>.instance.OnAuthCompleteAction += OnAuth;
 		if (action != null) {
 			SA_Singleton<SPFacebook>.instance.OnAuthCompleteAction += action;

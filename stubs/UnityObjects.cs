@@ -196,6 +196,11 @@ namespace UnityEngine
 			foreach (Coroutine c in cos.ToArray())
 				if (c.it.GetType().Name.StartsWith("<" + methodName + ">")) Stop(c);
 		}
+		public void StopCoroutine(IEnumerator routine)
+		{
+			foreach (Coroutine c in cos.ToArray())
+				if (c.it == routine) Stop(c);
+		}
 		public void StopAllCoroutines() { foreach (Coroutine c in cos.ToArray()) Stop(c); }
 		void Stop(Coroutine c) { c.done = true; cos.Remove(c); }
 	}
