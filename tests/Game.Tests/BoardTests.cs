@@ -5,7 +5,7 @@ using mellania.models;
 using UnityEngine;
 using Xunit;
 
-// Job 7: the board. Shapes are set on a background of (c + 2r) % n + 1 (n = 4 or 6): no line and no move;
+// The board. Shapes are set on a background of (c + 2r) % n + 1 (n = 4 or 6): no line and no move;
 // with 4, colours 5 and 6 are left to the tests. Cells are written "rc" (row, column).
 public class BoardTests : World
 {
