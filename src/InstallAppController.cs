@@ -25,7 +25,7 @@ public class InstallAppController : MonoBehaviour {
 	private void AppItemToList () {
 		for (int i = 0; i < VGLib.vgLib.InstallApp.Count; i++) {
 			// Lists only apps with no nonzero "installed-" pref and a positive coin reward.
-			if (PlayerPrefs.GetInt ("installed-" + VGLib.vgLib.InstallApp [i].installUrl, 0) == 0 &&VGLib.vgLib.InstallApp [i].coin > 0) {
+			if (PlayerPrefs.GetInt (CoinManager.KEY_INSTALL + VGLib.vgLib.InstallApp [i].installUrl, 0) == 0 &&VGLib.vgLib.InstallApp [i].coin > 0) {
 				ItemTmp = Instantiate (ItemPrefab);
 				// false keeps the prefab's local layout instead of its world position.
 				ItemTmp.transform.SetParent (ListParent.transform, false);
