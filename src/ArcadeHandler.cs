@@ -440,7 +440,7 @@ public class ArcadeHandler : MonoBehaviour {
 	private IEnumerator FirePointer() {
 		// One pointer per full 20 seconds left on the bar; e.g. a 0.5 bar on a 90 second level is
 		// 45 s, giving 2 pointers.
-		int numberPointer = ((int)((timerProgress.fillAmount * InitGamePlay.levelConf.time))) / secondForEachPointer;
+		int numberPointer = (int)(timerProgress.fillAmount * InitGamePlay.levelConf.time) / secondForEachPointer;
 		if (numberPointer > 0) {
 			yield return new WaitForSeconds (notifyDuration/ 5);
 			PopupController.popup.PopupMagicTimeDlg (notifyDuration);

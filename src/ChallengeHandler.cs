@@ -151,9 +151,9 @@ public class ChallengeHandler : MonoBehaviour {
 		Debug.Log ("HandleBonusTime");
 		if (null != obj) {
 			Common.SetRendererAllChild(obj, false);
-			GameObject clockTmp = (GameObject.Instantiate(clock,
+			GameObject clockTmp = GameObject.Instantiate(clock,
 			                                   obj.transform.position,
-			                                   Quaternion.identity) as GameObject);
+			                                   Quaternion.identity) as GameObject;
 
 			if(null != clockTmp){
 				clockTmp.transform.localScale = InitGamePlay.iVector;

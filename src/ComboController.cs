@@ -342,7 +342,7 @@ public class ComboController : MonoBehaviour {
 				spoon.transform.position = item.GetGameObject().transform.position;
 				SkeletonAnimation spa = spoon.GetComponent<SkeletonAnimation>();
 				if(spa != null) {	
-					((MeshRenderer)spoon.GetComponent<MeshRenderer>()).enabled = true;		
+					spoon.GetComponent<MeshRenderer>().enabled = true;		
 					spa.Reset();
 				}
 				SupportController.support.ResetSuggestion();
@@ -368,7 +368,7 @@ public class ComboController : MonoBehaviour {
 			if(checkCanEat == true) {	
 				yield return new WaitForSeconds(ItemEventHandler.explodeItemDuration);
 				
-				((MeshRenderer)spoon.GetComponent<MeshRenderer>()).enabled = false;
+				spoon.GetComponent<MeshRenderer>().enabled = false;
 				
 				ItemEventHandler.SetFillItemMatrix(ItemEventHandler.FILL_IEM_MATRIX_ACTIVATED);				
 				

@@ -72,7 +72,7 @@ public class HomeController : MonoBehaviour {
 	void SetScaleHome() {
 		// Ratio of screen aspect to base aspect, e.g. 1080x2160 gives 2.0/1.779 ≈ 1.12; a 3:4
 		// tablet gives 0.75/1.779 ≈ 0.42.
-		ratioScale = ((float)Screen.height / (float)Screen.width) / (BASE_SCREEN_SIZE.y / BASE_SCREEN_SIZE.x);
+		ratioScale = ((float)Screen.height / Screen.width) / (BASE_SCREEN_SIZE.y / BASE_SCREEN_SIZE.x);
 		// Multiplies the existing scale, so running it twice on the same objects compounds the
 		// scaling.
 		title.transform.localScale = new Vector3(title.transform.localScale.x * ratioScale, title.transform.localScale.y * ratioScale, 1f);

@@ -156,7 +156,7 @@ public class InitGamePlay : MonoBehaviour
 
 	void Decorate(GameObject obj, GameObject prefab, string name)
 	{
-		GameObject d = Instantiate(prefab) as GameObject;
+		GameObject d = Instantiate(prefab);
 		d.name = name;
 		d.transform.SetParent(obj.transform, false);
 		d.transform.localPosition = Vector3.zero;
@@ -164,7 +164,7 @@ public class InitGamePlay : MonoBehaviour
 
 	public GameObject CreateCell(int index, Vector3 localPos)
 	{
-		GameObject obj = Instantiate(cells[index]) as GameObject;
+		GameObject obj = Instantiate(cells[index]);
 		obj.transform.SetParent(transform, false);
 		obj.transform.localPosition = localPos;
 		return obj;
@@ -182,7 +182,7 @@ public class InitGamePlay : MonoBehaviour
 			}
 		}
 		if (obj == null) {
-			obj = Instantiate(prefab) as GameObject;
+			obj = Instantiate(prefab);
 			obj.name = prefab.name;
 			origin[obj] = prefab;
 			obj.transform.SetParent(transform, false);
