@@ -92,8 +92,7 @@ namespace mellania
 		{
 			try {
 				if (cart != null) {
-					String cartData = string.Empty;
-					cartData = cart.coin + "," + cart.spider + "," + cart.popcorn + "," + cart.cookie;
+					String cartData = cart.coin + "," + cart.spider + "," + cart.popcorn + "," + cart.cookie;
 					PlayerPrefs.SetString(key, cartData);
 				}
 			} catch (Exception ex) {
