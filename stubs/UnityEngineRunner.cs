@@ -11,7 +11,7 @@ namespace UnityEngine
 	public static class Engine
 	{
 		internal static List<GameObject> objects = new List<GameObject>();
-		internal static List<Coroutine> cos = new List<Coroutine>();
+		internal static List<Coroutine> coroutines = new List<Coroutine>();
 		internal static List<KeyValuePair<Object, double>> destroys = new List<KeyValuePair<Object, double>>();
 		internal static List<MonoBehaviour> starts = new List<MonoBehaviour>();
 		internal static List<string> names = new List<string>();
@@ -32,8 +32,8 @@ namespace UnityEngine
 
 		public static void Reset(string persistentDataPath = null)
 		{
-			foreach (GameObject g in objects.ToArray()) if ((object)g.transform.up == null) Kill(g);
-			objects.Clear(); cos.Clear(); destroys.Clear(); starts.Clear();
+			foreach (GameObject g in objects.ToArray()) if ((object)g.transform.parentTransform == null) Kill(g);
+			objects.Clear(); coroutines.Clear(); destroys.Clear(); starts.Clear();
 			pending = CurrentScene = null;
 			holder = null;
 			building = false;
@@ -62,7 +62,7 @@ namespace UnityEngine
 				Debug.LogError("Level '" + name + "' couldn't be loaded because it has not been added to the build settings.");
 				return;
 			}
-			foreach (GameObject g in objects.ToArray()) if (!g.dead && (object)g.transform.up == null && !g.keep) Kill(g);
+			foreach (GameObject g in objects.ToArray()) if (!g.dead && (object)g.transform.parentTransform == null && !g.keep) Kill(g);
 			CurrentScene = name;
 			building = true;
 			try { build(); } finally { building = false; }
@@ -102,10 +102,10 @@ namespace UnityEngine
 						MonoBehaviour b = c as MonoBehaviour;
 						if ((object)b != null && b.started && b.enabled && !b.dead && g.activeInHierarchy) Call(b, "Update");
 					}
-			foreach (Coroutine c in cos.ToArray())
+			foreach (Coroutine c in coroutines.ToArray())
 				if (!c.done && Time.frameCount >= c.frame && Time.t >= c.until && (c.wait == null || c.wait.done))
 					Step(c);
-			cos.RemoveAll(c => c.done);
+			coroutines.RemoveAll(c => c.done);
 			foreach (KeyValuePair<Object, double> d in destroys.ToArray())
 				if (d.Value <= Time.t) { destroys.Remove(d); Kill(d.Key); }
 			if (pending != null) {
@@ -210,7 +210,7 @@ namespace UnityEngine
 			foreach (Transform t in g.transform.kids.ToArray()) Kill(t.gameObject);
 			foreach (Component c in g.comps.ToArray()) End(c, act);
 			g.dead = true;
-			if ((object)g.transform.up != null) g.transform.up.kids.Remove(g.transform);
+			if ((object)g.transform.parentTransform != null) g.transform.parentTransform.kids.Remove(g.transform);
 			objects.Remove(g);
 		}
 
@@ -230,11 +230,11 @@ namespace UnityEngine
 		{
 			object y;
 			try {
-				if (c.done || !c.it.MoveNext()) { c.done = true; c.owner.cos.Remove(c); return; }
+				if (c.done || !c.it.MoveNext()) { c.done = true; c.owner.coroutines.Remove(c); return; }
 				y = c.it.Current;
 			} catch (Exception e) {
 				Debug.LogError(e);
-				c.done = true; c.owner.cos.Remove(c);
+				c.done = true; c.owner.coroutines.Remove(c);
 				return;
 			}
 			c.frame = Time.frameCount + 1;
@@ -257,7 +257,7 @@ namespace UnityEngine
 					for (Type t = kv.Key.GetType(); t != typeof(Component); t = t.BaseType)
 						if (t != typeof(MonoBehaviour))
 							foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-								if (t != typeof(Transform) || (f.Name != "up" && f.Name != "kids"))
+								if (t != typeof(Transform) || (f.Name != "parentTransform" && f.Name != "kids"))
 									f.SetValue(kv.Value, Remap(f.GetValue(kv.Key), map));
 			copy.name = src.name + "(Clone)";
 			if (pos != null) { copy.transform.localPosition = pos.Value; copy.transform.localEulerAngles = rot.eulerAngles; }
@@ -277,7 +277,7 @@ namespace UnityEngine
 			}
 			foreach (Transform k in s.transform.kids) {
 				Transform kt = Shell(k.gameObject, map).transform;
-				kt.up = g.transform;
+				kt.parentTransform = g.transform;
 				g.transform.kids.Add(kt);
 			}
 			return g;

@@ -96,31 +96,31 @@ namespace UnityEngine
 
 	public class Transform : Component
 	{
-		internal Transform up;
+		internal Transform parentTransform;
 		internal List<Transform> kids = new List<Transform>();
 		public Vector3 localPosition;
 		public Vector3 localScale = Vector3.one;
 		public Vector3 localEulerAngles;
 		internal void Take(Transform o)
 		{
-			up = o.up; kids = o.kids; localPosition = o.localPosition; localScale = o.localScale; localEulerAngles = o.localEulerAngles;
-			if ((object)up != null) up.kids[up.kids.IndexOf(o)] = this;
-			foreach (Transform k in kids) k.up = this;
+			parentTransform = o.parentTransform; kids = o.kids; localPosition = o.localPosition; localScale = o.localScale; localEulerAngles = o.localEulerAngles;
+			if ((object)parentTransform != null) parentTransform.kids[parentTransform.kids.IndexOf(o)] = this;
+			foreach (Transform k in kids) k.parentTransform = this;
 		}
-		public Transform parent { get { return up; } }
-		public Transform root { get { return (object)up == null ? this : up.root; } }
+		public Transform parent { get { return parentTransform; } }
+		public Transform root { get { return (object)parentTransform == null ? this : parentTransform.root; } }
 		public Vector3 position
 		{
-			get { return (object)up == null ? localPosition : up.position + localPosition; }
-			set { localPosition = (object)up == null ? value : value - up.position; }
+			get { return (object)parentTransform == null ? localPosition : parentTransform.position + localPosition; }
+			set { localPosition = (object)parentTransform == null ? value : value - parentTransform.position; }
 		}
 		public void Rotate(float x, float y, float z) { localEulerAngles.z = Mathf.Repeat(localEulerAngles.z + z, 360); }
 		public void SetParent(Transform p, bool worldPositionStays = true)
 		{
 			bool was = gameObject.activeInHierarchy;
 			Vector3 pos = position;
-			if ((object)up != null) up.kids.Remove(this);
-			up = p;
+			if ((object)parentTransform != null) parentTransform.kids.Remove(this);
+			parentTransform = p;
 			if ((object)p != null) p.kids.Add(this);
 			if (worldPositionStays) position = pos;
 			Engine.Changed(gameObject, was);
@@ -178,7 +178,7 @@ namespace UnityEngine
 	public class MonoBehaviour : Behaviour
 	{
 		internal bool awoken, started;
-		internal List<Coroutine> cos = new List<Coroutine>();
+		internal List<Coroutine> coroutines = new List<Coroutine>();
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
 			if (!go.activeInHierarchy || dead) {
@@ -186,23 +186,23 @@ namespace UnityEngine
 				return null;
 			}
 			Coroutine c = new Coroutine { it = routine, owner = this };
-			cos.Add(c);
-			Engine.cos.Add(c);
+			coroutines.Add(c);
+			Engine.coroutines.Add(c);
 			Engine.Step(c);
 			return c;
 		}
 		public void StopCoroutine(string methodName)
 		{
-			foreach (Coroutine c in cos.ToArray())
+			foreach (Coroutine c in coroutines.ToArray())
 				if (c.it.GetType().Name.StartsWith("<" + methodName + ">")) Stop(c);
 		}
 		public void StopCoroutine(IEnumerator routine)
 		{
-			foreach (Coroutine c in cos.ToArray())
+			foreach (Coroutine c in coroutines.ToArray())
 				if (c.it == routine) Stop(c);
 		}
-		public void StopAllCoroutines() { foreach (Coroutine c in cos.ToArray()) Stop(c); }
-		void Stop(Coroutine c) { c.done = true; cos.Remove(c); }
+		public void StopAllCoroutines() { foreach (Coroutine c in coroutines.ToArray()) Stop(c); }
+		void Stop(Coroutine c) { c.done = true; coroutines.Remove(c); }
 	}
 
 	public class Renderer : Component
