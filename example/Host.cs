@@ -13,7 +13,7 @@ public static class Host
 {
 	const float dt = 1f / 30;
 	static bool registered;
-	static StringBuilder o;
+	static StringBuilder output;
 	public const string Help = "commands: play N | scene NAME | swap R1 C1 R2 C2 | drop BOOSTER R C | tap NAME | click NAME | key Escape | focus on|off | online on|off | seed N | wait SECONDS | show | quit";
 
 	public static void Boot(string dataPath = null)
@@ -39,19 +39,19 @@ public static class Host
 	public static string Do(string line)
 	{
 		string[] a = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
-		o = new StringBuilder();
+		output = new StringBuilder();
 		TextWriter console = Console.Out;
-		StringWriter w = new StringWriter(o);
+		StringWriter w = new StringWriter(output);
 		Console.SetOut(w);
 		try {
 			Run(a);
 		} catch {
-			console.Write(o.ToString());
+			console.Write(output.ToString());
 			throw;
 		} finally {
 			Console.SetOut(console);
 		}
-		return o.ToString();
+		return output.ToString();
 	}
 
 	static void Run(string[] a)
@@ -145,7 +145,7 @@ public static class Host
 
 	static void Say(string s)
 	{
-		o.Append(s).Append('\n');
+		output.Append(s).Append('\n');
 	}
 
 	static bool On(string s)
